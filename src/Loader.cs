@@ -28,6 +28,7 @@ public class Loader : MonoBehaviour {
 
 
         SettingsGlob.Instance.gDataPath =  Path.Combine(Application.persistentDataPath, "Resources");
+        Directory.CreateDirectory(SettingsGlob.Instance.gDataPath);
         string lepathXML = Path.Combine(SettingsGlob.Instance.gDataPath, "mcRetail.xml");
         
         if (!File.Exists(lepathXML))
@@ -60,7 +61,7 @@ public class Loader : MonoBehaviour {
     }
 
     /// <summary>
-    /// Always overwrites the file at path. The folder must already exist or StreamWriter throws.
+    /// Always overwrites the file at path; Start creates its folder.
     /// </summary>
     public static void Serialize(object item, string path)
     {
