@@ -15,6 +15,12 @@ public static class Scenes
     public static void Register()
     {
         EngineHost.RegisterScene(0, Accueil);
+        EngineHost.RegisterScene(1, Client);
+        EngineHost.RegisterScene(2, () => MontePlateforme(SettingsGlob.STATIC));
+        EngineHost.RegisterScene(3, Affichage);
+        EngineHost.RegisterScene(4, Resultat);
+        EngineHost.RegisterScene(5, () => MontePlateforme(SettingsGlob.DYNAMIC));
+        EngineHost.RegisterScene(6, BackOffice);
     }
 
     public static GameObject Obj(string name, params Type[] components)
@@ -49,10 +55,127 @@ public static class Scenes
         var licenceText = Add<Text>("LicenceText").gameObject;
         licenceText.SetActive(false);
         var licence = Add<LicenceTimeLimit>("Licence");
-        licence.buttClickNext = Add<Button>("Next").gameObject;
+        var next = Add<Button>("Next");
+        next.onClick.AddListener(slide.startAnimation);
+        licence.buttClickNext = next.gameObject;
         licence.TextObject = licenceText;
         Obj("FPS", typeof(FPSDisplay));
         Obj("Keyboard", typeof(keyboaddisable));
         Add<capotMaterialLoad>("Capot").planeGameObject = Add<Renderer>("CapotPlane").gameObject;
+    }
+
+    static ChangeScene SceneChange(params Type[] others) => Obj("SceneChange", others).AddComponent<ChangeScene>();
+
+    static Text Champ(string name)
+    {
+        var field = Add<MyInputField>(name);
+        field.textComponent = Add<Text>(name + "Text");
+        return field.textComponent;
+    }
+
+    public static void Client()
+    {
+        SceneChange();
+        var saving = Add<SavingInfo>("SavingInfo");
+        saving.lenom = Champ("Nom");
+        saving.leprenom = Champ("Prenom");
+        saving.lemail = Champ("Mail");
+        var keyboard = Add<KeyboardScript>("OnScreenKeyboard");
+        Add<TextboxSelectKeyboard>("TextboxSelect").lekeyboard = keyboard.gameObject;
+        Obj("Keyboard", typeof(keyboaddisable));
+        Obj("InfoPanel");
+        Add<LoadPanelScript>("LoadPanel");
+    }
+
+    /// <summary>Stepping on the plate, for a static measure (2) or a dynamic one (5).</summary>
+    public static void MontePlateforme(string mesure)
+    {
+        SceneChange();
+        var load = new GameObject(mesure).AddComponent<LoadData>();
+        load.TypeMesure = mesure;
+        load.leconnecteur = GameObject.Find("Connecteur");
+        Obj("Error", typeof(Text), typeof(ErrorManager));
+        if (mesure == SettingsGlob.STATIC)
+        {
+            Obj("Trigger", typeof(Trigger_monte_plateforme));
+            return;
+        }
+        Obj("PiedG", typeof(Image), typeof(Clignote));
+        Obj("PiedD", typeof(Image), typeof(Clignote));
+        var human = Obj("Human", typeof(moveScript));
+        var animator = human.AddComponent<Animator>();
+        animator.AddState("stop", "Arret", 1f, new replace_depart());
+        animator.AddState("go", "Marche", 2f, new StopAnim());
+        var path = Add<CPC_CameraPath>("Path");
+        path.playOnStart = 6;
+        foreach (var name in new[] { "Detection_start", "Detection" })
+        {
+            var sas = Add<InterrupteurSas>(name);
+            sas.human = human;
+            sas.plate = GameObject.Find("Dynamic");
+        }
+        var stop = Add<StopWalk>("StopWalk");
+        stop.LeBot = human;
+        stop.LanimCam = path.gameObject;
+        Add<pressureActive>("Pressure").lapression = Add<Renderer>("PressurePlane");
+        Obj("Logo", typeof(Renderer), typeof(LoadTexture));
+    }
+
+    public static void Affichage()
+    {
+        var change = SceneChange(typeof(TerrainDynamic), typeof(SavingMeasure));
+        Obj("Terrain", typeof(Terrain));
+        var count = Obj("Text_Count", typeof(TextMeshProUGUI), typeof(sauvegarde_count));
+        var animator = count.AddComponent<Animator>();
+        animator.enabled = false;
+        for (int i = 3; i > 0; i--) animator.AddState("activanim", "Count" + i, 1f, new countDown_Phase2());
+        animator.AddState("activanim", "Count0", 1f, new countDown_Phase2(), new SceneSuivanteBehave());
+        Add<Text>("titrepart1").text = CustomAndTranslate.Traduire("acquistattitle");
+        var next = Obj("Next", typeof(Button));
+        next.AddComponent<Image>().enabled = false;
+        next.GetComponent<Button>().onClick.AddListener(() =>
+        {
+            var saving = change.GetComponent<SavingMeasure>();
+            if (SettingsGlob.Instance.AcquisitionMode == SettingsGlob.DYNAMIC) saving.ArchiveMeasureDynamic();
+            else saving.ArchiveMeasureStatic();
+            change.changeSceneSuivante(false);
+        });
+        var last = Obj("Last", typeof(Button));
+        last.AddComponent<Image>().enabled = false;
+        last.GetComponent<Button>().onClick.AddListener(() => change.changeSceneSuivante(true));
+        Add<CPC_CameraPath>("Path");
+        Add<SpriteRenderer>("CibleActive").enabled = false;
+        Obj("Ciblefixe", typeof(SpriteRenderer));
+        Obj("target", typeof(SpriteRenderer));
+        var balance = Obj("balanceFolder");
+        foreach (var name in new[] { "niveauCylindreG", "niveauCylindreD", "baltextG", "baltextD" })
+            Obj(name).transform.SetParent(balance.transform);
+    }
+
+    public static void Resultat()
+    {
+        var change = SceneChange();
+        var pied = Obj("TypePied");
+        Add<TMP_Text>("AnalyseTxttmp");
+        Add<TMP_Text>("RecoTxttmp");
+        pied.AddComponent<ChoixSemelle>().imgSemelle = Add<RawImage>("ImgSemelle");
+        pied.AddComponent<Type_pied>();
+        Add<ExportDataLoader>("Export").ledebugtext = Add<Text>("ExportText");
+        Add<GoodByeManagment>("GoodBye").lechangescene = change.gameObject;
+    }
+
+    public static void BackOffice()
+    {
+        SceneChange();
+        var office = Add<manageBackOffice>("BackOffice");
+        office.ledebugtext = Add<Text>("DebugText");
+        office.Toggledemo = Obj("ToggleDemo", typeof(Toggle));
+        office.Togglebluetooth = Obj("ToggleBluetooth", typeof(Toggle));
+        office.Togglewifi = Obj("ToggleWifi", typeof(Toggle));
+        office.Toggleusb = Obj("ToggleUsb", typeof(Toggle));
+        Obj("InputId", typeof(InputField)).GetComponent<InputField>().textComponent = Add<Text>("InputIdText");
+        Obj("InputNom", typeof(InputField));
+        Obj("Version", typeof(TMP_Text));
+        Obj("OnScreenKeyboard", typeof(KeyboardScript));
     }
 }

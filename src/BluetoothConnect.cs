@@ -912,10 +912,7 @@ public class BluetoothConnect : MonoBehaviour
                     {
                         cartoInfoDataloc.DernTrame_Tableau[ligne, colonne] = 0;                        
                     }
-                    DebutMatrice++;
-                    // Max and min are read after the index moves on, so they look at the next
-                    // byte. For the last pixel that byte is the 255 terminator, which both tests
-                    // exclude.
+                    // Max and min look at the value just stored, before the index moves on.
                     if ((listeloc[DebutMatrice] > valmax) & !(listeloc[DebutMatrice] == 255))
                     {
                         valmax = listeloc[DebutMatrice];
@@ -924,6 +921,7 @@ public class BluetoothConnect : MonoBehaviour
                     {
                         valMini = listeloc[DebutMatrice];
                     }
+                    DebutMatrice++;
                 }
             }
             // If every pixel is at or below the threshold, ival_val is 0 and the float division

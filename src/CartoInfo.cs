@@ -60,8 +60,8 @@ public class CartoInfo : MonoBehaviour
 }
 
 /// <summary>
-/// One pressure map with its derived values. The grid is indexed [row, column] when written, but it
-/// is allocated as [SizeX, SizeY].
+/// One pressure map with its derived values. The grid is indexed [row, column], SizeY rows of SizeX
+/// columns.
 /// </summary>
 public class CartoInfoData
 {
@@ -86,6 +86,6 @@ public class CartoInfoData
     {
         this.SizeX = SettingsGlob.Instance.NbCol;
         this.SizeY = SettingsGlob.Instance.NbLigne;
-        this.DernTrame_Tableau = new byte[(int)this.SizeX, (int)this.SizeY];
+        this.DernTrame_Tableau = new byte[(int)this.SizeY, (int)this.SizeX];
     }
 }

@@ -80,6 +80,7 @@ public static class ExportData
         string retour_save;
 
         string filePath = Path.Combine(GetExternalStoragePath(false), JSON_FILENAME);
+        adresscomplete = filePath;
 
         retour_save = CompleteJsonDernierClient(filePath);
 

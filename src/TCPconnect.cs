@@ -20,7 +20,7 @@ public class TCPconnect : MonoBehaviour
 
 
     #region Public Members
-    private readonly string ip = "192.168.40.40";
+    private string ip = "192.168.40.40";
     private readonly int port = 5001;
     public int offsetbuffer;
     public byte[] lebuffer = new byte[100000];
@@ -93,6 +93,8 @@ public class TCPconnect : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        // The plate's address, from the settings; the plate's own address when none is set.
+        ip = PlayerPrefs.GetString("PlateIP", ip);
 
         // A 40x40 placeholder grid with one marked cell and a max of 1, so the display has data
         // before the plate's real size is known.
@@ -780,13 +782,12 @@ public class TCPconnect : MonoBehaviour
                         lareturn.DernTrame_Tableau[i, j] = 0;
                     }
 
-                    indexloc += 1;
-                    // Checks the byte after the current value, so the max and min skip the first
-                    // value and include the end byte.
+                    // The max and min look at the value just stored, before the index moves on.
                     if (listeloc[indexloc] > fbyte & !(listeloc[indexloc] == 255))
                         fbyte = listeloc[indexloc];
                     if (listeloc[indexloc] < mbyte & listeloc[indexloc] > SeuilMin)
                         mbyte = listeloc[indexloc];
+                    indexloc += 1;
                 }
             }
             // With no value above the threshold, tot is 0 and the centre of pressure becomes NaN.

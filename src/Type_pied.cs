@@ -172,6 +172,7 @@ public class Type_pied : MonoBehaviour
         }
 
         // Pied Gauche
+        NumberEmpty = 0;
         FirstActivLine = (byte)GetFirstActiveLine(TFOOT.tfRight, tab);
         LastActivLine = (byte)GetLastActiveLine(TFOOT.tfRight, tab);
 

@@ -267,6 +267,8 @@ namespace Mclink_wrapper
 public class CPC_CameraPath : MonoBehaviour
 {
     public int waypoints = 3;
+    /// <summary>When above 0, the path plays in that time from Start.</summary>
+    public float playOnStart;
     bool playing;
     float startedAt, duration;
     int current;
@@ -275,6 +277,11 @@ public class CPC_CameraPath : MonoBehaviour
     public void StopPath() { playing = false; current = 0; }
     public bool IsPlaying() => playing;
     public int GetCurrentWayPoint() => current;
+
+    void Start()
+    {
+        if (playOnStart > 0) PlayPath(playOnStart);
+    }
 
     void Update()
     {

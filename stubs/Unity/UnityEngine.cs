@@ -63,7 +63,7 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject => this;
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => active && !destroyed && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) => active = value;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -82,7 +82,7 @@ namespace UnityEngine
         public static GameObject Find(string name) =>
             Engine.objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 
-        internal bool Persistent => persistent || (transform.parent != null && transform.parent.gameObject.Persistent);
+        internal bool Persistent => persistent || (!(transform.parent is null) && transform.parent.gameObject.Persistent);
     }
 
     public class Component : Object
@@ -184,7 +184,7 @@ namespace UnityEngine
             {
                 foreach (var c in go.components) c.destroyed = true;
                 objects.Remove(go);
-                foreach (var child in objects.Where(o => o.transform.parent == go.transform).ToList()) Destroy(child);
+                foreach (var child in objects.Where(o => ReferenceEquals(o.transform.parent, go.transform)).ToList()) Destroy(child);
             }
             else if (obj is Component c) c.go.components.Remove(c);
             coroutines.RemoveAll(co => co.owner == null || co.owner.destroyed);
@@ -689,7 +689,15 @@ namespace UnityEngine.Android { public static class Permission { } }
 
 namespace UnityEngine.Events
 {
+    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction call) => listeners.Add(call);
+        public void Invoke() { foreach (var l in listeners.ToList()) l(); }
+    }
 
     public class UnityEvent<T0>
     {

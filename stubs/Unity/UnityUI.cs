@@ -44,7 +44,10 @@ namespace UnityEngine.UI
         public ColorBlock colors { get; set; }
     }
 
-    public class Button : Selectable { }
+    public class Button : Selectable
+    {
+        public Events.UnityEvent onClick = new Events.UnityEvent();
+    }
 
     public class Toggle : Selectable
     {
