@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandIn;
+using Xunit;
+
+/// <summary>Live measures on the stand-in plate, pressed with maps that the test writes.</summary>
+public class PlateauTests : KioskTest
+{
+    StandInPlate plate;
+
+    /// <summary>A 40 x 40 map, pressed where the value given is above 0, in matriceexemple's form.</summary>
+    static string Carte(Func<int, int, int> valeur) =>
+        string.Join("\n", Enumerable.Range(0, 40).Select(r => string.Join(";", Enumerable.Range(0, 40).Select(c => valeur(r, c)))));
+
+    static readonly string Centree = Carte((r, c) => r >= 16 && r < 24 && c >= 16 && c < 24 ? 200 - 2 * ((r - 16) * 8 + (c - 16)) : 0);
+
+    static readonly string Pas = string.Join("\n\n",
+        Carte((r, c) => r >= 26 && r < 34 && c >= 17 && c < 23 ? 120 : 0),
+        Carte((r, c) => r >= 14 && r < 34 && c >= 17 && c < 20 ? 90 : 0),
+        Carte((r, c) => r >= 8 && r < 18 && c >= 16 && c < 24 ? 150 : 0));
+
+    void Plateau(string cartes, byte distributeur = 35) 
+    {
+        plate = new StandInPlate(StandInPlate.ReadMaps(cartes), distributeur, 0x0F);
+        plate.Start();
+    }
+
+    static void Liaison(byte radio)
+    {
+        PlayerPrefs.SetInt("DemoMode", 1);
+        PlayerPrefs.SetInt("RadioType", radio);
+        PlayerPrefs.SetString("PlateIP", "127.0.0.1");
+    }
+
+    /// <summary>The kiosk closes its link first, as the back office does, then the plate stops.</summary>
+    public override void Dispose()
+    {
+        if (ConnexionSelector.Instance != null) ConnexionSelector.Instance.ParamConnexion();
+        plate?.Dispose();
+        base.Dispose();
+    }
+
+    void MesureStatique(byte radio)
+    {
+        Plateau(Centree);
+        Liaison(radio);
+        Accueil();
+        Scene(2, 2);
+        Assert.True(Until(9, () => EngineHost.LoadedScene == 3));
+        var carte = StandInPlate.ReadMaps(Centree)[0];
+        Assert.True(Until(2, () => CartoInfo.Instance.cartoInfoData.DernTrame_Tableau.Cast<byte>().SequenceEqual(carte.Cast<byte>())));
+        var recue = CartoInfo.Instance.cartoInfoData;
+        Assert.Equal(200, recue.DernTrame_val_max);
+        double somme = carte.Cast<byte>().Sum(v => v);
+        double copX = Enumerable.Range(0, 1600).Sum(i => carte[i / 40, i % 40] * (i % 40 + 1)) / somme;
+        double copY = Enumerable.Range(0, 1600).Sum(i => carte[i / 40, i % 40] * (i / 40 + 1)) / somme;
+        Assert.Equal(copX, recue.CopX, 3);
+        Assert.Equal(copY, recue.CopY, 3);
+    }
+
+    [Fact]
+    public void StaticMeasureLiveOverBluetooth() => MesureStatique(SettingsGlob.BLUETOOTH);
+
+    [Fact]
+    public void StaticMeasureLiveOverUsb() => MesureStatique(SettingsGlob.USB);
+
+    [Fact]
+    public void StaticMeasureLiveOverWifiIsCentredCountedDownAndArchived()
+    {
+        MesureStatique(SettingsGlob.WIFI);
+        Assert.Equal(0x0F, SettingsGlob.Instance.PlateType);
+        Assert.True(Until(9, () => Find<Image>("Next").enabled));
+        Assert.Equal("Your footprint is recorded", Find<Text>("titrepart1").text);
+        Assert.Equal(StandInPlate.ReadMaps(Centree)[0], SaveData.Instance.StaticFrame.DernTrame_Tableau);
+    }
+
+    void MesureDynamique(byte radio, int images)
+    {
+        Plateau(Pas);
+        Liaison(radio);
+        KiosqueDynamique();
+        Accueil();
+        Scene(5, 2);
+        Assert.True(Until(12, () => CartoInfo.Instance.cartoInfoDataDynGauche.Count > 0));
+        Assert.True(Find<Clignote>("PiedD").clignoter);
+        Assert.True(Until(8, () => EngineHost.LoadedScene == 3));
+        Assert.Equal(images, CartoInfo.Instance.cartoInfoDataDynGauche.Count);
+        Assert.Equal(images, CartoInfo.Instance.cartoInfoDataDynDroit.Count);
+    }
+
+    [Fact]
+    public void DynamicMeasureLiveOverWifiFillsLeftThenRight()
+    {
+        MesureDynamique(SettingsGlob.WIFI, 4);
+        var gauche = CartoInfo.Instance.cartoInfoDataDynGauche;
+        Assert.Equal(255, gauche[0].DernTrame_val_max);
+        Assert.Equal(255, gauche[3].DernTrame_Tableau.Cast<byte>().Max());
+    }
+
+    [Fact]
+    public void DynamicMeasureLiveOverBluetoothFillsLeftThenRight()
+    {
+        MesureDynamique(SettingsGlob.BLUETOOTH, 3);
+        Assert.Equal(StandInPlate.ReadMaps(Pas)[2], CartoInfo.Instance.cartoInfoDataDynDroit[2].DernTrame_Tableau);
+    }
+
+    [Fact]
+    public void PlateOfAnotherDistributorIsRefused()
+    {
+        Plateau(Centree, 12);
+        Liaison(SettingsGlob.WIFI);
+        Accueil();
+        Scene(2, 2);
+        Assert.True(Until(6, () => Find<Text>("Error").text != ""));
+        Assert.Equal("Plate and distributor don't match", Find<Text>("Error").text);
+        Assert.Equal(2, EngineHost.LoadedScene);
+    }
+
+    [Fact]
+    public void NoPlateAtAllIsReported()
+    {
+        Liaison(SettingsGlob.WIFI);
+        Accueil();
+        Scene(2, 2);
+        Assert.True(Until(8, () => Find<Text>("Error").text != ""));
+        Assert.Equal("Can't connect to the plate", Find<Text>("Error").text);
+    }
+}
