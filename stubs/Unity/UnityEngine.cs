@@ -103,7 +103,6 @@ namespace UnityEngine
     {
         internal bool awoken, started;
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopAllCoroutines() => Engine.coroutines.RemoveAll(c => c.owner == this);
     }
 
     public class ScriptableObject : Object { }
@@ -134,7 +133,6 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 
     /// <summary>The player loop of the stand-in: objects, coroutines, frames and scene loads.</summary>
     internal static class Engine
@@ -187,7 +185,7 @@ namespace UnityEngine
                 foreach (var child in objects.Where(o => ReferenceEquals(o.transform.parent, go.transform)).ToList()) Destroy(child);
             }
             else if (obj is Component c) c.go.components.Remove(c);
-            coroutines.RemoveAll(co => co.owner == null || co.owner.destroyed);
+            coroutines.RemoveAll(co => co.owner.destroyed);
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -238,29 +236,30 @@ namespace UnityEngine
             }
         }
 
-        static IEnumerable<MonoBehaviour> Running() =>
+        /// <summary>The enabled behaviours of active objects.</summary>
+        static List<T> Running<T>() where T : Behaviour =>
             objects.ToList().Where(o => o.activeInHierarchy).SelectMany(o => o.components.ToList())
-                .OfType<MonoBehaviour>().Where(b => !b.destroyed && b.enabled);
+                .OfType<T>().Where(b => !b.destroyed && b.enabled).ToList();
 
         internal static void Frame()
         {
             Time.Advance();
-            foreach (var b in Running().Where(b => !b.started).ToList())
+            foreach (var b in Running<MonoBehaviour>().Where(b => !b.started))
             {
                 if (b.destroyed) continue;
                 b.started = true;
                 Send(b, "Start");
             }
-            foreach (var b in Running().Where(b => b.started).ToList())
+            foreach (var b in Running<MonoBehaviour>().Where(b => b.started))
                 if (!b.destroyed) Send(b, "Update");
             foreach (var co in coroutines.ToList())
                 if (!co.owner.destroyed && co.owner.gameObject.activeInHierarchy) Step(co);
             coroutines.RemoveAll(co => co.done);
-            foreach (var b in objects.ToList().Where(o => o.activeInHierarchy).SelectMany(o => o.components.ToList()).OfType<Behaviour>().Where(b => b.enabled && !b.destroyed))
+            foreach (var b in Running<Behaviour>())
             {
                 try { b.EngineTick(); } catch (Exception e) { Debug.LogException(e); }
             }
-            foreach (var b in Running().Where(b => b.started).ToList())
+            foreach (var b in Running<MonoBehaviour>().Where(b => b.started))
                 if (!b.destroyed) Send(b, "OnGUI");
             if (SceneManager.pending >= 0)
             {
@@ -295,7 +294,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
     }
 
@@ -441,7 +439,6 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1);
         public static Color red => new Color(1, 0, 0);
         public static Color green => new Color(0, 1, 0);
-        public static Color clear => new Color(0, 0, 0, 0);
     }
 
     public struct Color32
@@ -459,7 +456,7 @@ namespace UnityEngine
 
     public class Transform : Component
     {
-        public Vector3 position, localPosition, localScale = Vector3.one;
+        public Vector3 localScale = Vector3.one;
         public Quaternion rotation = Quaternion.identity;
         public Transform parent { get; private set; }
         public void SetParent(Transform p) => parent = p;
@@ -573,7 +570,6 @@ namespace UnityEngine
         float enteredAt;
         public readonly List<string> triggers = new List<string>();
         public bool applyRootMotion { get; set; }
-        public string currentState => current?.name;
 
         public void AddState(string trigger, string name, float length, params StateMachineBehaviour[] behaviours)
         {
@@ -643,9 +639,8 @@ namespace UnityEngine
     public class TouchScreenKeyboard
     {
         public bool active { get; set; } = true;
-        public string text { get; set; }
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type, bool autocorrection, bool multiline, bool secure) =>
-            new TouchScreenKeyboard { text = text };
+            new TouchScreenKeyboard();
     }
 
     /// <summary>Java classes exist only on Android; this platform answers WindowsPlayer.</summary>
@@ -751,8 +746,5 @@ namespace UnityStandIn
         }
 
         public static IEnumerable<GameObject> Objects => Engine.objects.ToList();
-
-        /// <summary>Every live object of that name, active or not.</summary>
-        public static GameObject FindAny(string name) => Engine.objects.FirstOrDefault(o => o.name == name);
     }
 }

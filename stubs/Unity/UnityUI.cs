@@ -36,7 +36,7 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor;
+        public Color highlightedColor;
     }
 
     public class Selectable : UIBehaviour
@@ -97,11 +97,9 @@ namespace UnityEngine
         static readonly HttpClient http = new HttpClient();
         readonly Task<byte[]> fetch;
 
-        public WWW(string url) { this.url = url; fetch = Fetch(url); }
-        public string url { get; }
+        public WWW(string url) { fetch = Fetch(url); }
         public bool isDone => fetch.IsCompleted;
         public byte[] bytes => fetch.IsCompletedSuccessfully ? fetch.Result : null;
-        public string text => bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes);
         public string error => fetch.IsFaulted ? fetch.Exception.InnerException.Message : null;
 
         internal static Task<byte[]> Fetch(string url) => url.StartsWith("file://")
@@ -112,8 +110,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler { }
-    public class DownloadHandlerTexture : DownloadHandler
+    public static class DownloadHandlerTexture
     {
         /// <summary>The picture downloaded, or null when the request failed.</summary>
         public static Texture2D GetContent(UnityWebRequest www) =>
@@ -126,7 +123,6 @@ namespace UnityEngine.Networking
     {
         internal Task<byte[]> fetch;
         public string url { get; set; }
-        public DownloadHandler downloadHandler { get; set; }
         public string error => fetch != null && fetch.IsFaulted ? fetch.Exception.InnerException.Message : null;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
@@ -138,6 +134,6 @@ namespace UnityEngine.Networking
 
     public static class UnityWebRequestTexture
     {
-        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest { url = uri, downloadHandler = new DownloadHandlerTexture() };
+        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest { url = uri };
     }
 }
