@@ -130,9 +130,11 @@ public static class Scenes
         animator.enabled = false;
         for (int i = 3; i > 0; i--) animator.AddState("activanim", "Count" + i, 1f, new countDown_Phase2());
         animator.AddState("activanim", "Count0", 1f, new countDown_Phase2(), new SceneSuivanteBehave());
-        Add<Text>("titrepart1").text = CustomAndTranslate.Traduire("acquistattitle");
+        // A dynamic measure has no countdown to show Next and Last: they are shown from the start.
+        bool statique = SettingsGlob.Instance.AcquisitionMode == SettingsGlob.STATIC;
+        Add<Text>("titrepart1").text = statique ? CustomAndTranslate.Traduire("acquistattitle") : "";
         var next = Obj("Next", typeof(Button));
-        next.AddComponent<Image>().enabled = false;
+        next.AddComponent<Image>().enabled = !statique;
         next.GetComponent<Button>().onClick.AddListener(() =>
         {
             var saving = change.GetComponent<SavingMeasure>();
@@ -141,7 +143,7 @@ public static class Scenes
             change.changeSceneSuivante(false);
         });
         var last = Obj("Last", typeof(Button));
-        last.AddComponent<Image>().enabled = false;
+        last.AddComponent<Image>().enabled = !statique;
         last.GetComponent<Button>().onClick.AddListener(() => change.changeSceneSuivante(true));
         Add<CPC_CameraPath>("Path");
         Add<SpriteRenderer>("CibleActive").enabled = false;
@@ -155,11 +157,15 @@ public static class Scenes
     public static void Resultat()
     {
         var change = SceneChange();
-        var pied = Obj("TypePied");
-        Add<TMP_Text>("AnalyseTxttmp");
-        Add<TMP_Text>("RecoTxttmp");
-        pied.AddComponent<ChoixSemelle>().imgSemelle = Add<RawImage>("ImgSemelle");
-        pied.AddComponent<Type_pied>();
+        // Type_pied classes a static map only: the foot type is laid out after a static measure.
+        if (SettingsGlob.Instance.AcquisitionMode == SettingsGlob.STATIC)
+        {
+            var pied = Obj("TypePied");
+            Add<TMP_Text>("AnalyseTxttmp");
+            Add<TMP_Text>("RecoTxttmp");
+            pied.AddComponent<ChoixSemelle>().imgSemelle = Add<RawImage>("ImgSemelle");
+            pied.AddComponent<Type_pied>();
+        }
         Add<ExportDataLoader>("Export").ledebugtext = Add<Text>("ExportText");
         Add<GoodByeManagment>("GoodBye").lechangescene = change.gameObject;
     }

@@ -289,6 +289,7 @@ public class BluetoothConnect : MonoBehaviour
         Debug.Log("Frames traitées: " + DynamicFrameList.Count + "  Trames invalide: " + nbErr);
         lestatus = "Frames traitées: " + DynamicFrameList.Count + "  Trames invalide: " + nbErr;
         DynamicFrameListReady = true;
+        DynBuildAnim.CreateUltimateFrame(DynamicFrameList);
 
         // The first download fills the left list and at once starts a second dynamic acquisition.
         // The second download fills the right list. Once the left list is non-empty, every later

@@ -19,7 +19,8 @@ public class PlateauTests : KioskTest
     static readonly string Pas = string.Join("\n\n",
         Carte((r, c) => r >= 26 && r < 34 && c >= 17 && c < 23 ? 120 : 0),
         Carte((r, c) => r >= 14 && r < 34 && c >= 17 && c < 20 ? 90 : 0),
-        Carte((r, c) => r >= 8 && r < 18 && c >= 16 && c < 24 ? 150 : 0));
+        Carte((r, c) => r >= 8 && r < 18 && c >= 16 && c < 24 ? 150 : 0),
+        Carte((r, c) => r >= 2 && r < 7 && c >= 16 && c < 24 ? 100 : 0));
 
     void Plateau(string cartes, byte distributeur = 35) 
     {
@@ -93,7 +94,7 @@ public class PlateauTests : KioskTest
     [Fact]
     public void DynamicMeasureLiveOverWifiFillsLeftThenRight()
     {
-        MesureDynamique(SettingsGlob.WIFI, 4);
+        MesureDynamique(SettingsGlob.WIFI, 5);
         var gauche = CartoInfo.Instance.cartoInfoDataDynGauche;
         Assert.Equal(255, gauche[0].DernTrame_val_max);
         Assert.Equal(255, gauche[3].DernTrame_Tableau.Cast<byte>().Max());
@@ -102,8 +103,16 @@ public class PlateauTests : KioskTest
     [Fact]
     public void DynamicMeasureLiveOverBluetoothFillsLeftThenRight()
     {
-        MesureDynamique(SettingsGlob.BLUETOOTH, 3);
-        Assert.Equal(StandInPlate.ReadMaps(Pas)[2], CartoInfo.Instance.cartoInfoDataDynDroit[2].DernTrame_Tableau);
+        MesureDynamique(SettingsGlob.BLUETOOTH, 5);
+        var cartes = StandInPlate.ReadMaps(Pas);
+        var foulee = Enumerable.Range(0, 1600).Select(i => cartes.Any(m => m[i / 40, i % 40] > 0)).ToArray();
+        foreach (var liste in new[] { CartoInfo.Instance.cartoInfoDataDynGauche, CartoInfo.Instance.cartoInfoDataDynDroit })
+        {
+            Assert.Equal(255, liste[0].DernTrame_val_max);
+            Assert.Equal(foulee, liste[0].DernTrame_Tableau.Cast<byte>().Select(v => v > 0));
+        }
+        var orteils = DynBuildAnim.mixFoot2(CartoInfo.Instance.cartoInfoDataDynGauche, CartoInfo.Instance.cartoInfoDataDynDroit)[^1];
+        Assert.Equal(cartes[3].Cast<byte>().Count(v => v > 0), orteils.DernTrame_Tableau.Cast<byte>().Count(v => v > 0));
     }
 
     [Fact]

@@ -74,6 +74,8 @@ public class ScenesTests : KioskTest
         Assert.Equal((Color)new Color32(126, 253, 0, 90), Find<Image>("PiedG").color);
         Assert.True(Find<Clignote>("PiedD").clignoter);
         Assert.True(Until(6, () => EngineHost.LoadedScene == 3));
+        Assert.True(Find<Image>("Next").enabled && Find<Image>("Last").enabled);
+        Assert.Equal("", Find<Text>("titrepart1").text);
 
         EngineHost.Run(0.5);
         Assert.Contains(Terrain.activeTerrain.terrainData.GetHeights(0, 0, 513, 513).Cast<float>(), h => h > 0);
@@ -82,6 +84,8 @@ public class ScenesTests : KioskTest
         Assert.Equal(7, SaveData.Instance.DynamicFrameListG.Count);
         Assert.Equal(7, SaveData.Instance.DynamicFrameListD.Count);
         Assert.Equal(4, EngineHost.LoadedScene);
+        Assert.Null(GameObject.Find("TypePied"));
+        Assert.NotNull(GameObject.Find("Export"));
     }
 
     [Fact]

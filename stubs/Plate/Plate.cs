@@ -1,7 +1,7 @@
 // Stand-in for the foot plate, a device: it listens on loopback only, the Wi-Fi protocol on
-// 127.0.0.1:5001 and the Bluetooth serial protocol on 127.0.0.1:5002, as shared/plate-protocol.md
-// describes, and is pressed with the maps of a file (a line a row, values split by ';', a blank line
-// between two maps).
+// 127.0.0.1:5001 and the Bluetooth serial protocol on 127.0.0.1:5002, as src/TCPconnect.cs,
+// src/BluetoothConnect.cs and src/UsbMclibConnect.cs define them, and is pressed with the maps of a
+// file (a line a row, values split by ';', a blank line between two maps).
 //   dotnet run --project stubs/Plate -- MAPS_FILE --distributor N --type N
 using System;
 using System.Collections.Generic;
