@@ -239,9 +239,9 @@ public class BluetoothConnect : MonoBehaviour
                         {
                             _bufferRecepDynloc.CopyTo(index, _trame_dyn, 0, _trame_dyn.Length);
                             DynamicFrameList.Add(Trame2CartoInfo(_trame_dyn));
-                            // Adds 1 more than the frame length, so the byte right after the
-                            // terminator is skipped.
-                            index += _trame_dyn.Length + 1;
+                            // The next frame starts right after the terminator, or after a
+                            // spare 255.
+                            index += _trame_dyn.Length;
                         }
                         else
                         {                            
@@ -293,10 +293,12 @@ public class BluetoothConnect : MonoBehaviour
 
         // The first download fills the left list and at once starts a second dynamic acquisition.
         // The second download fills the right list. Once the left list is non-empty, every later
-        // download overwrites the right one.
+        // download overwrites the right one. Either list stored is left to its foot: the next
+        // acquisition works on a new one.
         if (CartoInfo.Instance.cartoInfoDataDynGauche.Count > 0)
         {
             CartoInfo.Instance.cartoInfoDataDynDroit = DynamicFrameList;
+            DynamicFrameList = new List<CartoInfoData>();
         }
         else
         {
@@ -765,9 +767,10 @@ public class BluetoothConnect : MonoBehaviour
                     break;
 
                 case 14:
-                    // Removes 3 bytes here, and then the common RemoveRange below removes more.
+                    // Removes the 3 bytes of the reply, or the 255 kept before it and its first two,
+                    // which leaves what the common RemoveRange below would; its index is then stale.
                     DataInList.RemoveRange(0, 3);
-                    break;
+                    return;
 
                 case 15:
                     if (lestrames.Length >= 8)
@@ -925,10 +928,13 @@ public class BluetoothConnect : MonoBehaviour
                     DebutMatrice++;
                 }
             }
-            // If every pixel is at or below the threshold, ival_val is 0 and the float division
-            // gives NaN for both coordinates.
-            cartoInfoDataloc.CopX = (float)ix_mix / (float)ival_val;
-            cartoInfoDataloc.CopY = (float)iy_miy / (float)ival_val;
+            // If every pixel is at or below the threshold, ival_val is 0: there is no centre of
+            // pressure, and both coordinates stay 0.
+            if (ival_val > 0)
+            {
+                cartoInfoDataloc.CopX = (float)ix_mix / (float)ival_val;
+                cartoInfoDataloc.CopY = (float)iy_miy / (float)ival_val;
+            }
             cartoInfoDataloc.DernTrame_val_max = valmax;
             cartoInfoDataloc.DernTrame_val_min = valMini;
             if ((cartoInfoDataloc.sommeD + cartoInfoDataloc.sommeG) != 0)

@@ -82,8 +82,8 @@ public class DynBuildAnim : MonoBehaviour
     }
     /// <summary>
     /// Scales values so that max maps to 255. For example, with max 120 a value of 60 becomes 127.
-    /// With maxval 0 the frame's own peak is used, and saturated 255 cells are ignored. If no peak
-    /// is found, the table comes back all zeros.
+    /// With maxval 0 the frame's own peak is used, and saturated 255 cells are ignored for it and
+    /// stay 255. If no peak is found, the table comes back all zeros.
     /// </summary>
     public static CartoInfoData CalibrateFrame(CartoInfoData f, byte maxval = 0) {
         byte[,] calibrateTab = new byte[f.DernTrame_Tableau.GetLength(0), f.DernTrame_Tableau.GetLength(1)];
@@ -105,7 +105,7 @@ public class DynBuildAnim : MonoBehaviour
         if(max != 0) {
             for(int i = 0; i < f.DernTrame_Tableau.GetLength(0); i++) {
                 for(int j = 0; j < f.DernTrame_Tableau.GetLength(1); j++) {
-                    calibrateTab[i,j] = (byte)(f.DernTrame_Tableau[i,j] * 255.0f / max); 
+                    calibrateTab[i,j] = (byte)Math.Min(255.0f, f.DernTrame_Tableau[i,j] * 255.0f / max); 
                 }
             }
         }
@@ -135,7 +135,7 @@ public class DynBuildAnim : MonoBehaviour
     public static void RedresseListeCarto(List<CartoInfoData> cartoInfoDatas) {        
         // Changer l'orientation
         int startIndex = 0;
-        int endIndex = 150;
+        int endIndex = cartoInfoDatas.Count - 1;
 
         for(int i = 0; i < cartoInfoDatas.Count; i++) {
             if(cartoInfoDatas[i].DernTrame_val_max > 0) {
@@ -227,11 +227,12 @@ public class DynBuildAnim : MonoBehaviour
         }
         
         int indexCartoND = CartosGauche.Count - 1 - pourcent_startPtDroit;
-        // Half the width/height difference, used to centre the content horizontally. For example,
-        // height 40 and width 30 give 5.
-        int espadeplaceX = (int) (Math.Abs(g_taille_y -  g_taille_x )/2);
+        // Half the width/height difference, used to centre the content horizontally when the height
+        // is the larger. For example, height 40 and width 30 give 5; a larger width gives 0.
+        int espadeplaceX = (int) (Math.Max(g_taille_y -  g_taille_x, 0)/2);
         int espadeplaceY = (cadreD[3]-cadreD[2]) - cadreG[2] - DecalBas;
-        int decale = espadeplaceX + cadreG[1] - cadreD[0] + espaceGD;
+        // The right foot's first column comes espaceGD columns after the left foot's last one.
+        int decale = espadeplaceX + cadreG[1] - cadreG[0] + espaceGD;
         for (int icar = 1; icar < CartosGauche.Count; icar++)
         {
             byte[,] fusionFrame = new byte [taille_img,taille_img];
@@ -272,9 +273,9 @@ public class DynBuildAnim : MonoBehaviour
     /// </summary>
     public static byte[] cadredata(byte [,] matrice)
     {
-        byte coin_max_y = ((byte) matrice.GetLength(0));
+        byte coin_max_y = ((byte) matrice.GetLength(1));
         byte coin_max_x = 0;
-        byte coin_min_y = ((byte) matrice.GetLength(1));
+        byte coin_min_y = ((byte) matrice.GetLength(0));
         byte coin_min_x = 0;
 
         for(byte x = 0; x < matrice.GetLength(0); x++){

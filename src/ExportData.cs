@@ -56,7 +56,8 @@ public static class ExportData
     public static void exportCSVTodownload()
     {
  
-        List<DataClientExportObj> liste_data_file = (from lesclients in chargerJson(Path.Combine(Path.Combine(Application.dataPath, "Data"), "ClientsData.json")).Result
+        // A missing, empty or unreadable data file gives no client.
+        List<DataClientExportObj> liste_data_file = (from lesclients in chargerJson(Path.Combine(Path.Combine(Application.dataPath, "Data"), "ClientsData.json")).Result ?? new DataClientExportObj[0]
                                                      select lesclients).ToList();       
 
         string destinationFolder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
@@ -130,7 +131,7 @@ public static class ExportData
     private static void LoadEtAjoutDernierClient(string fileaddress)
     {
 
-        List<DataClientExportObj> tet = (from lesclients in chargerJson(adresscomplete).Result
+        List<DataClientExportObj> tet = (from lesclients in chargerJson(adresscomplete).Result ?? new DataClientExportObj[0]
                                        select lesclients).ToList();
         if (tet==null)
         {
@@ -299,9 +300,9 @@ public static class ExportData
 
     public static string Array2DToBase64String(byte[,] matrix)
     {
-        byte coin_max_y = ((byte)matrix.GetLength(0));
+        byte coin_max_y = ((byte)matrix.GetLength(1));
         byte coin_max_x = 0;
-        byte coin_min_y = ((byte)matrix.GetLength(1));
+        byte coin_min_y = ((byte)matrix.GetLength(0));
         byte coin_min_x = 0;
 
         for (byte x = 0; x < matrix.GetLength(0); x++)
@@ -407,6 +408,12 @@ public static class ExportData
                     {
                         string outPath = Path.GetFullPath(Path.Combine(destinationZipFullPath, item.Name));
                         if (!IsInsideFolder(destinationZipFullPath, outPath))
+                        {
+                            continue;
+                        }
+                        // Folders of the archive are made, with those above each file.
+                        Directory.CreateDirectory(Path.GetDirectoryName(outPath));
+                        if (item.IsDirectory)
                         {
                             continue;
                         }

@@ -20,12 +20,15 @@ public class LoadTexture : MonoBehaviour
     }
     public IEnumerator LoadTheTexture(string filePath, System.Action<Texture> callback = null)
     {
-        UnityWebRequest www = UnityWebRequestTexture.GetTexture("file://" + filePath);
-        yield return www.SendWebRequest();
-        Texture texture = DownloadHandlerTexture.GetContent(www);
-        if (callback != null)
+        using (UnityWebRequest www = UnityWebRequestTexture.GetTexture("file://" + filePath))
         {
-            callback(texture);
+            yield return www.SendWebRequest();
+            // A failed request, a missing file among them, gives no texture.
+            Texture texture = string.IsNullOrEmpty(www.error) ? DownloadHandlerTexture.GetContent(www) : null;
+            if (callback != null)
+            {
+                callback(texture);
+            }
         }
     }
 

@@ -66,14 +66,14 @@ public class Loader : MonoBehaviour {
     public static void Serialize(object item, string path)
     {
         XmlSerializer serializer = new XmlSerializer(item.GetType());
-        StreamWriter writer = new StreamWriter(path);
+        using StreamWriter writer = new StreamWriter(path);
         serializer.Serialize(writer.BaseStream, item);
         writer.Close();
     }
     public static T Deserialize<T>(string path)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(T));
-        StreamReader reader = new StreamReader(path);
+        using StreamReader reader = new StreamReader(path);
         T deserialized = (T)serializer.Deserialize(reader.BaseStream);
         reader.Close();
         return deserialized;

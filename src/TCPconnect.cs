@@ -1,6 +1,7 @@
 using SerialPortUtility;
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -31,6 +32,8 @@ public class TCPconnect : MonoBehaviour
     private bool envoiencours;
 
     private AsyncCallback MyCallBack;
+    // Reads of the raw TCP path, taken on the socket's thread and parsed on the main thread.
+    private readonly ConcurrentQueue<byte[]> lecturesRecues = new ConcurrentQueue<byte[]>();
     public int nombreTramerecu = 0;
     public byte SeuilMin = 20;
     private int commande10Code;
@@ -120,6 +123,10 @@ public class TCPconnect : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        while (lecturesRecues.TryDequeue(out byte[] lecture))
+        {
+            Switchlibrairie(lecture);
+        }
     }
 
     #region Public Methods
@@ -304,6 +311,9 @@ public class TCPconnect : MonoBehaviour
 
 
             Debug.Log("Try connect");
+            // A closed client cannot connect again, so each attempt takes a new one.
+            client.Close();
+            client = new TcpClient();
             client.Connect(ip, port);
             if (client.Connected)
             {
@@ -423,11 +433,10 @@ public class TCPconnect : MonoBehaviour
             }
             else
             {
-                // On the serial path sendcommand stays false even when the write succeeds, so
-                // callers see false.
                 if (portConnect.IsConnected())
                 {
                     portConnect.Write(start_request);
+                    sendcommand = true;
                 }
             }
             Debug.Log("start envoyé!");
@@ -484,17 +493,23 @@ public class TCPconnect : MonoBehaviour
     #region Private Methods
 
     /// <summary>
-    /// Runs on a socket callback thread, not Unity's main thread. Copies only the bytes received,
-    /// then starts the next read; any exception ends the read loop quietly.
+    /// Runs on a socket callback thread, not Unity's main thread. Copies only the bytes received
+    /// for Update to parse, then starts the next read; the plate closing the connection closes the
+    /// client, and any exception ends the read loop quietly.
     /// </summary>
     private void DataReceived(IAsyncResult result)
     {
         try
         {
             int endread = theStream.EndRead(result);
+            if (endread == 0)
+            {
+                client.Close();
+                return;
+            }
             byte[] b = new byte[endread];
             Array.Copy(lebuffer, b, endread);
-            Switchlibrairie(b);
+            lecturesRecues.Enqueue(b);
             theStream.BeginRead(lebuffer, offsetbuffer, lebuffer.Length, MyCallBack, null);
         }
         catch
@@ -551,8 +566,9 @@ public class TCPconnect : MonoBehaviour
                             else
                                 Debug.Log("trame de 0");
 
-                            // Skips one byte past the frame end as well.
-                            i = i + trame.Length + 1;
+                            // The next frame starts right after this one's end, or after a
+                            // spare byte.
+                            i = i + trame.Length;
                         }
                         else //echec, passe a la prochaine fin de trame ou stop si plus de fin trames
                         {
@@ -694,10 +710,10 @@ public class TCPconnect : MonoBehaviour
                         case 0x12:
                             Debug.Log("commande 18 recue");
 
-                            if (buffer.Length < 9) break;
+                            if (liste.Count < 9) break;
                             // Expected download size as a big-endian 32-bit value at bytes 5 to 8
-                            // of the current read buffer, not of liste.
-                            _nbBytesWaited = (uint)buffer[5] << 24 | (uint)buffer[6] << 16 | (uint)buffer[7] << 8 | (uint)buffer[8];
+                            // of the reply.
+                            _nbBytesWaited = (uint)liste[5] << 24 | (uint)liste[6] << 16 | (uint)liste[7] << 8 | (uint)liste[8];
                             if (_isDynamicType)
                             {
                                 _isDownloadingMode = true;
@@ -790,9 +806,12 @@ public class TCPconnect : MonoBehaviour
                     indexloc += 1;
                 }
             }
-            // With no value above the threshold, tot is 0 and the centre of pressure becomes NaN.
-            lareturn.CopX = (float)cX / (float)tot;
-            lareturn.CopY = (float)cY / (float)tot;
+            // With no value above the threshold there is no centre of pressure, and it stays 0.
+            if (tot > 0)
+            {
+                lareturn.CopX = (float)cX / (float)tot;
+                lareturn.CopY = (float)cY / (float)tot;
+            }
             lareturn.DernTrame_val_max = fbyte;
             lareturn.DernTrame_val_min = mbyte;
             if (lareturn.sommeD + lareturn.sommeG != 0)

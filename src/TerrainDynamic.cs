@@ -40,6 +40,8 @@ public class TerrainDynamic : MonoBehaviour
 
     //chernoUim 
     private float starttime = 0.0f;
+    // The pressure picture on the terrain, made by Statique3D and destroyed when replaced.
+    private Texture2D textureAffichee;
     private float totTime = 0.0f;  //accumulates delta time.
     private float deltaTime = 0.0f;
 
@@ -127,7 +129,7 @@ public class TerrainDynamic : MonoBehaviour
                 ConnexionSelector.Instance.StopStatic(deco);
             }
         }
-        catch { }
+        catch (Exception e) { UnityEngine.Debug.LogException(e); }
     }
 
 
@@ -148,6 +150,7 @@ public class TerrainDynamic : MonoBehaviour
             TempsReel = true;
         }
         chronoencours = false;
+        starttime = 0;
     }
 
     // Update is called once per frame
@@ -363,6 +366,11 @@ public class TerrainDynamic : MonoBehaviour
         // The terrain material is expected to expose a "_MaskTexture" property for the coloured
         // pressure image.
         terr.materialTemplate.SetTexture("_MaskTexture", acttexture2D);
+        if (textureAffichee != null)
+        {
+            Destroy(textureAffichee);
+        }
+        textureAffichee = acttexture2D;
 
     }
 

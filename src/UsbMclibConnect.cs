@@ -29,6 +29,8 @@ public class UsbMclibConnect : MonoBehaviour
 
     public int nombreTramerecu;
     private int nberreur;
+    // 1 while a timer callback reads the plate; a tick that comes meanwhile is skipped.
+    private int lectureEnCours;
 
     /// <summary>
     /// First instance survives scene loads; later duplicates remove only this component.
@@ -53,17 +55,20 @@ public class UsbMclibConnect : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on a timer thread, not the Unity main thread, so only plain data is touched here.
+    /// Runs on a timer thread, not the Unity main thread, so only plain data is touched here. One
+    /// read at a time, as the callbacks share lesdata and the counters.
     /// </summary>
     private void Letimer_Elapsed(object sender, ElapsedEventArgs e)
     {
         int Error;
 
+        if (Interlocked.Exchange(ref lectureEnCours, 1) == 1) return;
         Error = MediCapteursDllImport.mcReadPodo(lesdata);
         // A negative read is counted and skipped, leaving the previous frame in place.
         if (Error < 0)
         {
             nberreur = nberreur + 1;
+            lectureEnCours = 0;
             return;
         }
         CartoInfoData cartoData = new CartoInfoData();
@@ -76,10 +81,11 @@ public class UsbMclibConnect : MonoBehaviour
         CartoInfo.Instance.cartoInfoData = cartoData;
         nombreTramerecu = nombreTramerecu + 1;
         CartoInfo.Instance.cartoInfoData.indexCarto = nombreTramerecu;
+        lectureEnCours = 0;
     }
     /// <summary>
-    /// Centre of pressure as a weighted mean with 1-based indexes; an all-zero frame makes sum zero
-    /// and both values NaN.
+    /// Centre of pressure as a weighted mean with 1-based indexes; an all-zero frame has none, and
+    /// both values stay 0.
     /// </summary>
     public void DataToCDP(CartoInfoData cartoData)
     {
@@ -100,8 +106,11 @@ public class UsbMclibConnect : MonoBehaviour
             }
         }
 
-        cartoData.CopX = sumX / (float)sum;
-        cartoData.CopY = sumY / (float)sum;
+        if (sum > 0)
+        {
+            cartoData.CopX = sumX / (float)sum;
+            cartoData.CopY = sumY / (float)sum;
+        }
     }
 
     /// <summary>

@@ -74,7 +74,7 @@ public class manageBackOffice : MonoBehaviour
         string extpath = ExportData.GetExternalStoragePath(false);
         string intpath = ExportData.GetInternalStoragePath();
         string Debugg = "";
-        if (File.Exists(Path.Combine(extpath, "McretailCustomDistri.zip")))
+        if (File.Exists(Path.Combine(extpath, manageRes.CustZipName)))
         {
             Debugg = Debugg + "Ext custfile found!";
         }
@@ -89,7 +89,7 @@ public class manageBackOffice : MonoBehaviour
 
             if (!string.IsNullOrEmpty(extpath))
             {
-                if (ExportData.QuickReadZip4(intpath, Path.Combine(extpath, "McretailCustomDistri.zip"), "ZIP_PASSWORD_PLACEHOLDER"))
+                if (ExportData.QuickReadZip4(intpath, Path.Combine(extpath, manageRes.CustZipName), "ZIP_PASSWORD_PLACEHOLDER"))
                 {
                     Debugg = Debugg + " | Dezip reussi ";
                 }

@@ -24,7 +24,7 @@ public class manageRes : MonoBehaviour
         }
     }
 
-    const string CustZipName = "McretailCustomDistri2.zip";
+    public const string CustZipName = "McretailCustomDistri2.zip";
     void Awake()
     {
     }
@@ -345,7 +345,7 @@ public class manageRes : MonoBehaviour
 
         string url = "http://photos.example/photos/DSCF0033.JPG";
         Debug.Log("update image");
-        string saveToImagePath = Path.Combine(SettingsGlob.Instance.gDataPath, "Images");
+        string saveToImagePath = Path.Combine(SettingsGlob.Instance.gDataPath, "Images", Path.GetFileName(url));
         downloadImage(url, saveToImagePath);
 
     }

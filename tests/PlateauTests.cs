@@ -75,6 +75,41 @@ public class PlateauTests : KioskTest
         Assert.True(Until(9, () => Find<Image>("Next").enabled));
         Assert.Equal("Your footprint is recorded", Find<Text>("titrepart1").text);
         Assert.Equal(StandInPlate.ReadMaps(Centree)[0], SaveData.Instance.StaticFrame.DernTrame_Tableau);
+
+        // A retry counts down again from the next centred frame.
+        Find<TerrainDynamic>("SceneChange").reinitChrono();
+        EngineHost.Run(1);
+        Assert.False(Find<Image>("Next").enabled);
+    }
+
+    [Fact]
+    public void WifiLinkOpensAgainAfterTheKioskOrThePlateClosesIt()
+    {
+        void Monte()
+        {
+            Accueil();
+            Scene(2, 2);
+            Assert.True(Until(9, () => EngineHost.LoadedScene == 3));
+            int recues = TCPconnect.Instance.nombreTramerecu;
+            Assert.True(Until(2, () => TCPconnect.Instance.nombreTramerecu > recues));
+        }
+        Plateau(Centree);
+        Liaison(SettingsGlob.WIFI);
+        Monte();
+        ConnexionSelector.Instance.ParamConnexion();
+        EngineHost.Run(0.2);
+        Monte();
+        plate.Dispose();
+        Plateau(Centree);
+        EngineHost.Run(0.2);
+        Monte();
+    }
+
+    /// <summary>The maps of a walk as a download, each frame right after the one before, and its length.</summary>
+    static (byte[], byte, byte) Enchainees(string cartes)
+    {
+        var octets = StandInPlate.ReadMaps(cartes).SelectMany(StandInPlate.Frame).ToArray();
+        return (octets, (byte)(octets.Length >> 8), (byte)octets.Length);
     }
 
     void MesureDynamique(byte radio, int images)
@@ -98,6 +133,17 @@ public class PlateauTests : KioskTest
         var gauche = CartoInfo.Instance.cartoInfoDataDynGauche;
         Assert.Equal(255, gauche[0].DernTrame_val_max);
         Assert.Equal(255, gauche[3].DernTrame_Tableau.Cast<byte>().Max());
+
+        // Its length split over two reads, a download of frames each right after the one before.
+        var (octets, haut, bas) = Enchainees(Pas);
+        var wifi = TCPconnect.Instance;
+        var droit = CartoInfo.Instance.cartoInfoDataDynDroit;
+        wifi.StartDynamic();
+        wifi.Switchlibrairie(new byte[] { 0x12, 0, 0, 0, 0 });
+        wifi.Switchlibrairie(new byte[] { 0, 0, haut, bas, 0xff });
+        wifi.Switchlibrairie(octets);
+        Assert.Equal(5, CartoInfo.Instance.cartoInfoDataDynDroit.Count);
+        Assert.NotSame(droit, CartoInfo.Instance.cartoInfoDataDynDroit);
     }
 
     [Fact]
@@ -113,6 +159,19 @@ public class PlateauTests : KioskTest
         }
         var orteils = DynBuildAnim.mixFoot2(CartoInfo.Instance.cartoInfoDataDynGauche, CartoInfo.Instance.cartoInfoDataDynDroit)[^1];
         Assert.Equal(cartes[3].Cast<byte>().Count(v => v > 0), orteils.DernTrame_Tableau.Cast<byte>().Count(v => v > 0));
+
+        // A download of frames each right after the one before, kept when a new recording starts.
+        var (octets, haut, bas) = Enchainees(Pas);
+        var bluetooth = BluetoothConnect.Instance;
+        bluetooth.StartDynamique();
+        bluetooth.stockData(new byte[] { 0x14, 0x00, 0xff });
+        bluetooth.TraiteTrame2();
+        bluetooth.Switchlibrairie(octets.Concat(new byte[] { 0xff, 0xff }).ToArray());
+        bluetooth.stockData(new byte[] { 0x12, 0, 0, 0, 0, 0, 0, haut, bas, 0xff });
+        bluetooth.TraiteTrame2();
+        Assert.Equal(5, CartoInfo.Instance.cartoInfoDataDynDroit.Count);
+        bluetooth.StartDynamique();
+        Assert.Equal(5, CartoInfo.Instance.cartoInfoDataDynDroit.Count);
     }
 
     [Fact]

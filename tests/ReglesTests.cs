@@ -77,6 +77,11 @@ public class ReglesTests : KioskTest
         var mix = DynBuildAnim.mixFoot2(pas, pas.ToList());
         Assert.Equal(17, mix.Count);
         Assert.All(mix, f => Assert.Equal((26, 26), (f.DernTrame_Tableau.GetLength(0), f.DernTrame_Tableau.GetLength(1))));
+
+        // The right foot comes five columns after the left, wherever it lay; a wide pair is not shifted.
+        List<CartoInfoData> Pas(int r1, int c0, int c1) => Enumerable.Range(0, 4).Select(i => Image(20, 20, 2, r1, c0, c1, 80)).ToList();
+        Assert.Equal(new byte[] { 4, 20, 0, 24 }, DynBuildAnim.cadredata(DynBuildAnim.mixFoot2(Pas(15, 2, 8), Pas(15, 12, 17))[2].DernTrame_Tableau));
+        Assert.Equal(new byte[] { 0, 25, 0, 4 }, DynBuildAnim.cadredata(DynBuildAnim.mixFoot2(Pas(4, 2, 12), Pas(4, 2, 12))[2].DernTrame_Tableau));
     }
 
     [Fact]
@@ -119,6 +124,10 @@ public class ReglesTests : KioskTest
         envoie(Trame(38, 0, 4, 1, 90, 90, 90, 90));
         Assert.Equal(0, Carte().DernTrame_val_max);
         Assert.All(Carte().DernTrame_Tableau.Cast<byte>(), v => Assert.Equal(0, v));
+
+        envoie(new byte[] { 0x0e, 0x00, 0xff });
+        envoie(Trame(3, 4, 2, 2, 200, 20, 21, 90));
+        Assert.Equal(200, Carte().DernTrame_val_max);
 
         SettingsGlob.Instance.NbLigne = 48;
         envoie(Trame(44, 10, 1, 2, 70, 80));

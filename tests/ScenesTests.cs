@@ -79,6 +79,9 @@ public class ScenesTests : KioskTest
 
         EngineHost.Run(0.5);
         Assert.Contains(Terrain.activeTerrain.terrainData.GetHeights(0, 0, 513, 513).Cast<float>(), h => h > 0);
+        var image = Terrain.activeTerrain.materialTemplate.GetTexture("_MaskTexture");
+        EngineHost.Run(0.3);
+        Assert.True(image == null);
         Find<Button>("Next").onClick.Invoke();
         EngineHost.Frame();
         Assert.Equal(7, SaveData.Instance.DynamicFrameListG.Count);
@@ -115,6 +118,9 @@ public class ScenesTests : KioskTest
         var items = JsonDocument.Parse(File.ReadAllText(file)).RootElement.GetProperty("Items");
         Assert.Equal(new[] { "First", "Second" }, items.EnumerateArray().Select(i => i.GetProperty("Name").GetString()));
         Assert.True(Until(7, () => EngineHost.LoadedScene == 0));
+
+        ExportData.exportCSVTodownload();
+        Assert.Equal("", File.ReadAllText(Path.Combine(Documents, "ClientsDataExported.csv")));
     }
 
     [Fact]
@@ -125,9 +131,13 @@ public class ScenesTests : KioskTest
         Directory.CreateDirectory(Path.Combine(Documents, "Custom", "Images"));
         File.WriteAllText(Path.Combine(Documents, "Custom", "a.txt"), "a");
         File.WriteAllText(Path.Combine(Documents, "Custom", "Images", "b.txt"), "b");
-        using (var zip = ZipFile.Open(Path.Combine(Documents, "McretailCustomDistri.zip"), ZipArchiveMode.Create))
-            using (var w = new StreamWriter(zip.CreateEntry("unpacked.txt").Open())) w.Write("x");
         Accueil();
+        using (var zip = ZipFile.Open(Path.Combine(Documents, manageRes.CustZipName), ZipArchiveMode.Create))
+        {
+            zip.CreateEntry("Images/");
+            foreach (var name in new[] { "unpacked.txt", "Images/logo.txt" })
+                using (var w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write("x");
+        }
         Scene(6, 0);
         var office = Find<manageBackOffice>("BackOffice");
 
@@ -136,6 +146,7 @@ public class ScenesTests : KioskTest
         Assert.Equal("Version 1.0", Find<TMP_Text>("Version").text);
         Assert.Contains("Dezip reussi", Find<Text>("DebugText").text);
         Assert.True(File.Exists(Path.Combine(Application.dataPath, "Custom", "unpacked.txt")));
+        Assert.True(File.Exists(Path.Combine(Application.dataPath, "Custom", "Images", "logo.txt")));
 
         office.LoadCustomFolder();
         Assert.EndsWith("2 files copied", Find<Text>("DebugText").text);

@@ -119,7 +119,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         internal Task<byte[]> fetch;
         public string url { get; set; }
@@ -130,6 +130,8 @@ namespace UnityEngine.Networking
             fetch = WWW.Fetch(url);
             return new UnityWebRequestAsyncOperation { doneCheck = () => fetch.IsCompleted };
         }
+
+        public void Dispose() { }
     }
 
     public static class UnityWebRequestTexture
