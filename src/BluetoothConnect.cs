@@ -162,7 +162,7 @@ public class BluetoothConnect : MonoBehaviour
             // 255 ends every frame, so parsing waits until at least one terminator has arrived.
             if (DataInList.Contains(255))
             {
-                TraiteTrame2();
+                TraiteTrame();
             }
         }
     }
@@ -310,7 +310,7 @@ public class BluetoothConnect : MonoBehaviour
 
     /// <summary>
     /// Takes a copy of the download before clearing the receive buffer. The copy is parsed only
-    /// when the plate's 18 reply, which carries the expected length, arrives through TraiteTrame2.
+    /// when the plate's 18 reply, which carries the expected length, arrives through TraiteTrame.
     /// </summary>
     private void FinTelechargDynamique()
     {
@@ -408,7 +408,7 @@ public class BluetoothConnect : MonoBehaviour
         if (device.IsConnected)
         {
             logdebug += "|connecté ";
-            StartCoroutine(TypePlateAndStart2(lob));
+            StartCoroutine(TypePlateAndStart(lob));
         }
         else
         {
@@ -436,7 +436,7 @@ public class BluetoothConnect : MonoBehaviour
             connectAndStartobject lob = new connectAndStartobject();
             lob.startAcqu = false;
             lob.Wait1connect = false;
-            StartCoroutine(TypePlateAndStart2(lob));
+            StartCoroutine(TypePlateAndStart(lob));
         }
         yield return 0;
     }
@@ -446,7 +446,7 @@ public class BluetoothConnect : MonoBehaviour
     /// reports equals the configured one. Otherwise errormessage is set to 2, or to 1 if the plate
     /// never answers.
     /// </summary>
-    public IEnumerator TypePlateAndStart2(System.Object obj)
+    public IEnumerator TypePlateAndStart(System.Object obj)
     {
         bool wait1connect = true;
         if (obj != null)
@@ -511,7 +511,7 @@ public class BluetoothConnect : MonoBehaviour
     {
         _isDownloadingMode = false;
         // The identification request. The answer is a frame starting with 10 that sets AnswerBool
-        // in TraiteTrame2.
+        // in TraiteTrame.
         byte[] bufferToSend = new byte[] { 10, 0x08, 8, 255 };
         AnswerBool = false;
         // commande10Code 5 tells the 10 handler to store the distributor and plate type from the
@@ -731,7 +731,7 @@ public class BluetoothConnect : MonoBehaviour
     /// queued, only the newest one is handled. With a single 255, the whole buffer up to and
     /// including it is taken as the segment.
     /// </summary>
-    public void TraiteTrame2()
+    public void TraiteTrame()
     {
         List<int> IndexByteDebTrameList = Enumerable.Range(0, DataInList.Count).Where(i => DataInList[i] == 255).ToList();
 

@@ -76,7 +76,7 @@ public class DynBuildAnim : MonoBehaviour
                 }
             }
         }
-        // mixFoot2 reads the bounding box from this element 0 and skips it when animating.
+        // mixFoot reads the bounding box from this element 0 and skips it when animating.
         frames.Insert(0, ultimateFrame);
 
     }
@@ -200,7 +200,7 @@ public class DynBuildAnim : MonoBehaviour
     /// Builds square frames that hold both feet. The left foot is placed lower, and the right foot
     /// sits at the top, overlapping the left vertically by 20% of its own height.
     /// </summary>
-    public static List<CartoInfoData> mixFoot2(List<CartoInfoData> CartosGauche, List<CartoInfoData> CartosDroit) {
+    public static List<CartoInfoData> mixFoot(List<CartoInfoData> CartosGauche, List<CartoInfoData> CartosDroit) {
         byte[] cadreG = cadredata(CartosGauche[0].DernTrame_Tableau);
         byte[] cadreD = cadredata(CartosDroit[0].DernTrame_Tableau);
 

@@ -384,7 +384,7 @@ public static class ExportData
         return formaArray;
     }
 
-    public static bool QuickReadZip4(string destinationZipFullPath, string fileToUnZip, string password = "")
+    public static bool QuickReadZip(string destinationZipFullPath, string fileToUnZip, string password = "")
     {
         bool retour = false;
 

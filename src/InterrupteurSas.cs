@@ -44,7 +44,7 @@ public class InterrupteurSas : MonoBehaviour
         // progress.
         if (tourner && !rotating)
         {
-            StartCoroutine(Rotate90(human));
+            StartCoroutine(Rotate180(human));
         }
         // The "go" trigger fires on the first Update after a turn finishes.
         if (!rotating && gotrig)
@@ -58,7 +58,7 @@ public class InterrupteurSas : MonoBehaviour
     /// Turns the object 180 degrees over lerpDuration seconds, then snaps to the exact target so
     /// the result does not drift.
     /// </summary>
-    IEnumerator Rotate90(GameObject lhumain)
+    IEnumerator Rotate180(GameObject lhumain)
     {
         rotating = true;
         float timeElapsed = 0;

@@ -271,7 +271,7 @@ public class TerrainDynamic : MonoBehaviour
         if (AnimDynamique)
         {
             // An empty list is rebuilt from the left and right recordings each time it runs out.
-            if (MatrixToDrawList.Count == 0) { MatrixToDrawList = DynBuildAnim.mixFoot2(CartoInfo.Instance.cartoInfoDataDynGauche, CartoInfo.Instance.cartoInfoDataDynDroit); }
+            if (MatrixToDrawList.Count == 0) { MatrixToDrawList = DynBuildAnim.mixFoot(CartoInfo.Instance.cartoInfoDataDynGauche, CartoInfo.Instance.cartoInfoDataDynDroit); }
             totTime += Time.unscaledDeltaTime;
             // Advances one frame every 0.1 s of unscaled time, about 10 frames per second whatever
             // the game speed.
@@ -346,7 +346,7 @@ public class TerrainDynamic : MonoBehaviour
                     // Rows are flipped so the first sensor row lands at the top of the terrain;
                     // the heightmap must be at least as large as the resized grid.
                     heights2d[TableauARetourner.GetLength(0) - j, i] = vallacouleur;
-                    acttexture2D.SetPixel(i, TableauARetourner.GetLength(0) - j, (Color)DefineColorMeth2(vallacouleur));
+                    acttexture2D.SetPixel(i, TableauARetourner.GetLength(0) - j, (Color)DefineColor(vallacouleur));
                     
                 }
                 else
@@ -378,7 +378,7 @@ public class TerrainDynamic : MonoBehaviour
     /// <summary>
     /// Expects a value from 0 to 1; it is scaled to a byte before it is looked up in the palette.
     /// </summary>
-    public Color32 DefineColorMeth2(double valcoul)
+    public Color32 DefineColor(double valcoul)
     {
         return PaletteCouleurs[GetIndexPalette((byte)(valcoul * 255))];
     }

@@ -89,7 +89,7 @@ public class manageBackOffice : MonoBehaviour
 
             if (!string.IsNullOrEmpty(extpath))
             {
-                if (ExportData.QuickReadZip4(intpath, Path.Combine(extpath, manageRes.CustZipName), "ZIP_PASSWORD_PLACEHOLDER"))
+                if (ExportData.QuickReadZip(intpath, Path.Combine(extpath, manageRes.CustZipName), "ZIP_PASSWORD_PLACEHOLDER"))
                 {
                     Debugg = Debugg + " | Dezip reussi ";
                 }

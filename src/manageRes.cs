@@ -46,7 +46,7 @@ public class manageRes : MonoBehaviour
                 string Pathtocustzip = Path.Combine(extpath, CustZipName);
                 // The zip is deleted only after it unpacks successfully, so a failed archive stays
                 // for another attempt.
-                if (ExportData.QuickReadZip4(intpath, Path.Combine(extpath, CustZipName), "ZIP_PASSWORD_PLACEHOLDER"))
+                if (ExportData.QuickReadZip(intpath, Path.Combine(extpath, CustZipName), "ZIP_PASSWORD_PLACEHOLDER"))
                 {
                     File.Delete(Pathtocustzip);
                 }

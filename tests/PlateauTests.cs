@@ -157,7 +157,7 @@ public class PlateauTests : KioskTest
             Assert.Equal(255, liste[0].DernTrame_val_max);
             Assert.Equal(foulee, liste[0].DernTrame_Tableau.Cast<byte>().Select(v => v > 0));
         }
-        var orteils = DynBuildAnim.mixFoot2(CartoInfo.Instance.cartoInfoDataDynGauche, CartoInfo.Instance.cartoInfoDataDynDroit)[^1];
+        var orteils = DynBuildAnim.mixFoot(CartoInfo.Instance.cartoInfoDataDynGauche, CartoInfo.Instance.cartoInfoDataDynDroit)[^1];
         Assert.Equal(cartes[3].Cast<byte>().Count(v => v > 0), orteils.DernTrame_Tableau.Cast<byte>().Count(v => v > 0));
 
         // A download of frames each right after the one before, kept when a new recording starts.
@@ -165,10 +165,10 @@ public class PlateauTests : KioskTest
         var bluetooth = BluetoothConnect.Instance;
         bluetooth.StartDynamique();
         bluetooth.stockData(new byte[] { 0x14, 0x00, 0xff });
-        bluetooth.TraiteTrame2();
+        bluetooth.TraiteTrame();
         bluetooth.Switchlibrairie(octets.Concat(new byte[] { 0xff, 0xff }).ToArray());
         bluetooth.stockData(new byte[] { 0x12, 0, 0, 0, 0, 0, 0, haut, bas, 0xff });
-        bluetooth.TraiteTrame2();
+        bluetooth.TraiteTrame();
         Assert.Equal(5, CartoInfo.Instance.cartoInfoDataDynDroit.Count);
         bluetooth.StartDynamique();
         Assert.Equal(5, CartoInfo.Instance.cartoInfoDataDynDroit.Count);

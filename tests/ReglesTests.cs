@@ -74,14 +74,14 @@ public class ReglesTests : KioskTest
         Assert.Equal((127, 255, 255), (images[0].DernTrame_Tableau[2, 9], images[0].DernTrame_Tableau[7, 5], images[0].DernTrame_val_max));
 
         var pas = Enumerable.Range(0, 11).Select(i => Image(20, 20, 2, 15, 5, 9, 80)).ToList();
-        var mix = DynBuildAnim.mixFoot2(pas, pas.ToList());
+        var mix = DynBuildAnim.mixFoot(pas, pas.ToList());
         Assert.Equal(17, mix.Count);
         Assert.All(mix, f => Assert.Equal((26, 26), (f.DernTrame_Tableau.GetLength(0), f.DernTrame_Tableau.GetLength(1))));
 
         // The right foot comes five columns after the left, wherever it lay; a wide pair is not shifted.
         List<CartoInfoData> Pas(int r1, int c0, int c1) => Enumerable.Range(0, 4).Select(i => Image(20, 20, 2, r1, c0, c1, 80)).ToList();
-        Assert.Equal(new byte[] { 4, 20, 0, 24 }, DynBuildAnim.cadredata(DynBuildAnim.mixFoot2(Pas(15, 2, 8), Pas(15, 12, 17))[2].DernTrame_Tableau));
-        Assert.Equal(new byte[] { 0, 25, 0, 4 }, DynBuildAnim.cadredata(DynBuildAnim.mixFoot2(Pas(4, 2, 12), Pas(4, 2, 12))[2].DernTrame_Tableau));
+        Assert.Equal(new byte[] { 4, 20, 0, 24 }, DynBuildAnim.cadredata(DynBuildAnim.mixFoot(Pas(15, 2, 8), Pas(15, 12, 17))[2].DernTrame_Tableau));
+        Assert.Equal(new byte[] { 0, 25, 0, 4 }, DynBuildAnim.cadredata(DynBuildAnim.mixFoot(Pas(4, 2, 12), Pas(4, 2, 12))[2].DernTrame_Tableau));
     }
 
     [Fact]
@@ -98,7 +98,7 @@ public class ReglesTests : KioskTest
     /// <summary>Hands a frame to the link's own parser, as its bytes arrive.</summary>
     static Action<byte[]> Lien(string lien) => lien == "wifi"
         ? b => TCPconnect.Instance.Switchlibrairie(b)
-        : b => { BluetoothConnect.Instance.stockData(b); BluetoothConnect.Instance.TraiteTrame2(); };
+        : b => { BluetoothConnect.Instance.stockData(b); BluetoothConnect.Instance.TraiteTrame(); };
 
     static byte[] Trame(int r0, int c0, int lignes, int colonnes, params byte[] valeurs) =>
         new byte[] { 0x0f, 0xb1, 0x07, (byte)r0, (byte)c0, (byte)lignes, (byte)colonnes }.Concat(valeurs).Append((byte)0xff).ToArray();
