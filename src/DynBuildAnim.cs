@@ -229,10 +229,10 @@ public class DynBuildAnim : MonoBehaviour
         int indexCartoND = CartosGauche.Count - 1 - pourcent_startPtDroit;
         // Half the width/height difference, used to centre the content horizontally when the height
         // is the larger. For example, height 40 and width 30 give 5; a larger width gives 0.
-        int espadeplaceX = (int) (Math.Max(g_taille_y -  g_taille_x, 0)/2);
-        int espadeplaceY = (cadreD[3]-cadreD[2]) - cadreG[2] - DecalBas;
+        int decalageX = Math.Max(g_taille_y -  g_taille_x, 0)/2;
+        int decalageY = (cadreD[3]-cadreD[2]) - cadreG[2] - DecalBas;
         // The right foot's first column comes espaceGD columns after the left foot's last one.
-        int decale = espadeplaceX + cadreG[1] - cadreG[0] + espaceGD;
+        int decale = decalageX + cadreG[1] - cadreG[0] + espaceGD;
         for (int icar = 1; icar < CartosGauche.Count; icar++)
         {
             byte[,] fusionFrame = new byte [taille_img,taille_img];
@@ -240,7 +240,7 @@ public class DynBuildAnim : MonoBehaviour
                 for(int yarray = cadreG[2]; yarray <= cadreG[3]; yarray++)
                 {
                     // Gauche On decale sur Y
-                    fusionFrame[yarray + espadeplaceY, espadeplaceX + xarray - cadreG[0]] = CartosGauche[icar].DernTrame_Tableau[yarray,xarray];
+                    fusionFrame[yarray + decalageY, decalageX + xarray - cadreG[0]] = CartosGauche[icar].DernTrame_Tableau[yarray,xarray];
                 }
             }
             cartoInfoOrigin.Add(new CartoInfoData {DernTrame_Tableau = fusionFrame});
@@ -273,22 +273,22 @@ public class DynBuildAnim : MonoBehaviour
     /// </summary>
     public static byte[] cadredata(byte [,] matrice)
     {
-        byte coin_max_y = ((byte) matrice.GetLength(1));
-        byte coin_max_x = 0;
-        byte coin_min_y = ((byte) matrice.GetLength(0));
-        byte coin_min_x = 0;
+        byte colonneMin = ((byte) matrice.GetLength(1));
+        byte colonneMax = 0;
+        byte ligneMin = ((byte) matrice.GetLength(0));
+        byte ligneMax = 0;
 
         for(byte x = 0; x < matrice.GetLength(0); x++){
             for(byte y = 0; y < matrice.GetLength(1); y++){
                 if(matrice[x,y] > 0) {
-                    if(x < coin_min_y) { coin_min_y = x; }
-                    if (y < coin_max_y) { coin_max_y = y; }
-                    if(x > coin_min_x) { coin_min_x = x; }
-                    if (y > coin_max_x) { coin_max_x = y; }
+                    if(x < ligneMin) { ligneMin = x; }
+                    if (y < colonneMin) { colonneMin = y; }
+                    if(x > ligneMax) { ligneMax = x; }
+                    if (y > colonneMax) { colonneMax = y; }
                 }
             }
         }
-        return new byte[] {coin_max_y,coin_max_x,coin_min_y,coin_min_x};
+        return new byte[] {colonneMin,colonneMax,ligneMin,ligneMax};
     }
 
 

@@ -57,8 +57,7 @@ public static class ExportData
     {
  
         // A missing, empty or unreadable data file gives no client.
-        List<DataClientExportObj> liste_data_file = (from lesclients in chargerJson(Path.Combine(Path.Combine(Application.dataPath, "Data"), "ClientsData.json")).Result ?? new DataClientExportObj[0]
-                                                     select lesclients).ToList();       
+        List<DataClientExportObj> liste_data_file = (chargerJson(Path.Combine(Path.Combine(Application.dataPath, "Data"), "ClientsData.json")).Result ?? new DataClientExportObj[0]).ToList();
 
         string destinationFolder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 
@@ -108,7 +107,7 @@ public static class ExportData
         }
         else
         {
-            data_file = (from lesclients in System.IO.File.ReadAllLines(fileaddress) select lesclients).ToList();
+            data_file = System.IO.File.ReadAllLines(fileaddress).ToList();
             data_file = data_file.GetRange(0, data_file.Count-1);
             data_file.Add("," + monjson);
         }
@@ -131,15 +130,13 @@ public static class ExportData
     private static void LoadEtAjoutDernierClient(string fileaddress)
     {
 
-        List<DataClientExportObj> tet = (from lesclients in chargerJson(adresscomplete).Result ?? new DataClientExportObj[0]
-                                       select lesclients).ToList();
+        List<DataClientExportObj> tet = (chargerJson(adresscomplete).Result ?? new DataClientExportObj[0]).ToList();
         if (tet==null)
         {
             tet = new List<DataClientExportObj>();
         }
 
-        DataClientExportObj dernierclient = new DataClientExportObj();
-        dernierclient = CreateDernierClient();
+        DataClientExportObj dernierclient = CreateDernierClient();
 
         tet.Add(dernierclient);
 
@@ -300,10 +297,10 @@ public static class ExportData
 
     public static string Array2DToBase64String(byte[,] matrix)
     {
-        byte coin_max_y = ((byte)matrix.GetLength(1));
-        byte coin_max_x = 0;
-        byte coin_min_y = ((byte)matrix.GetLength(0));
-        byte coin_min_x = 0;
+        byte colonneMin = ((byte)matrix.GetLength(1));
+        byte colonneMax = 0;
+        byte ligneMin = ((byte)matrix.GetLength(0));
+        byte ligneMax = 0;
 
         for (byte x = 0; x < matrix.GetLength(0); x++)
         {
@@ -311,28 +308,28 @@ public static class ExportData
             {
                 if (matrix[x, y] > 0)
                 {
-                    if (x < coin_min_y) { coin_min_y = x; }
-                    if (y < coin_max_y) { coin_max_y = y; }
-                    if (x > coin_min_x) { coin_min_x = x; }
-                    if (y > coin_max_x) { coin_max_x = y; }
+                    if (x < ligneMin) { ligneMin = x; }
+                    if (y < colonneMin) { colonneMin = y; }
+                    if (x > ligneMax) { ligneMax = x; }
+                    if (y > colonneMax) { colonneMax = y; }
                 }
             }
         }
 
-        byte lenx = (byte)(coin_max_x - coin_max_y + 1);
-        byte leny = (byte)(coin_min_x - coin_min_y + 1);
+        byte lenx = (byte)(colonneMax - colonneMin + 1);
+        byte leny = (byte)(ligneMax - ligneMin + 1);
 
         byte[] rectangleTab = new byte[lenx*leny + 4];
-        rectangleTab[0] = coin_max_y;
-        rectangleTab[1] = coin_max_x;
-        rectangleTab[2] = coin_min_y;
-        rectangleTab[3] = coin_min_x;
+        rectangleTab[0] = colonneMin;
+        rectangleTab[1] = colonneMax;
+        rectangleTab[2] = ligneMin;
+        rectangleTab[3] = ligneMax;
 
 
         int comptindex = 4;
-        for (int xarray = coin_min_y; xarray <= coin_min_x; xarray++)
+        for (int xarray = ligneMin; xarray <= ligneMax; xarray++)
         {
-            for (int yarray = coin_max_y; yarray <= coin_max_x; yarray++)
+            for (int yarray = colonneMin; yarray <= colonneMax; yarray++)
             {
                 rectangleTab[comptindex] = matrix[xarray, yarray];
                 comptindex++;
@@ -364,17 +361,17 @@ public static class ExportData
     {
 
         byte[] conversionarrayread = Convert.FromBase64String(dataserial);
-        byte coin_max_x = conversionarrayread[0];
-        byte coin_max_y = conversionarrayread[1];
-        byte coin_min_x = conversionarrayread[2];
-        byte coin_min_y = conversionarrayread[3];
+        byte colonneMin = conversionarrayread[0];
+        byte colonneMax = conversionarrayread[1];
+        byte ligneMin = conversionarrayread[2];
+        byte ligneMax = conversionarrayread[3];
 
         byte[,] formaArray = new byte[nblignetot, nbcoltot];        
 
         int comptindex = 4;
-        for (byte xarray = coin_min_x; xarray <= coin_min_y; xarray++)
+        for (byte xarray = ligneMin; xarray <= ligneMax; xarray++)
         {
-            for (byte yarray = coin_max_x; yarray <= coin_max_y; yarray++)
+            for (byte yarray = colonneMin; yarray <= colonneMax; yarray++)
             {
                 formaArray[xarray, yarray] = conversionarrayread[comptindex];
                 comptindex++;

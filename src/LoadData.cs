@@ -50,10 +50,10 @@ public class LoadData : MonoBehaviour
 
         // Left foot blinks at full opacity and right foot is dimmed to 0.22 alpha, showing the
         // user which foot to place first.
-        Clignote lelightcligntant = GameObject.Find("PiedG").GetComponent<Clignote>();
-        if (lelightcligntant != null)
+        Clignote clignotant = GameObject.Find("PiedG").GetComponent<Clignote>();
+        if (clignotant != null)
         {
-            lelightcligntant.clignoter = true;
+            clignotant.clignoter = true;
         }
         Image piedG = GameObject.Find("PiedG").GetComponent<Image>();
         if (piedG != null)
@@ -65,10 +65,10 @@ public class LoadData : MonoBehaviour
         {
             piedD.color = new Color(1, 1, 1, 0.22f);
         }
-        lelightcligntant = GameObject.Find("PiedD").GetComponent<Clignote>();
-        if (lelightcligntant != null)
+        clignotant = GameObject.Find("PiedD").GetComponent<Clignote>();
+        if (clignotant != null)
         {
-            lelightcligntant.clignoter = false;
+            clignotant.clignoter = false;
         }
 
     }
@@ -130,10 +130,10 @@ public class LoadData : MonoBehaviour
             {
                 DynadroitStart1fois = false;
                 Debug.Log("dynamique Gauche stockée.");
-                Clignote lelightcligntant = GameObject.Find("PiedG").GetComponent<Clignote>();
-                if (lelightcligntant != null)
+                Clignote clignotant = GameObject.Find("PiedG").GetComponent<Clignote>();
+                if (clignotant != null)
                 {
-                    lelightcligntant.clignoter = false;
+                    clignotant.clignoter = false;
                 }
 
                 Image piedG = GameObject.Find("PiedG").GetComponent<Image>();
@@ -148,11 +148,11 @@ public class LoadData : MonoBehaviour
                     piedD.color = new Color(0.1f, 0.1f, 0.1f, 0.1f);
                 }
 
-                lelightcligntant = GameObject.Find("PiedD").GetComponent<Clignote>();
-                if (lelightcligntant != null)
+                clignotant = GameObject.Find("PiedD").GetComponent<Clignote>();
+                if (clignotant != null)
                 {
-                    lelightcligntant.ForceCouleur(Color.white);
-                    lelightcligntant.clignoter = true;
+                    clignotant.ForceCouleur(Color.white);
+                    clignotant.clignoter = true;
                 }
                 // on relance une mesure Dynamic Droite
                 connSelectScript.StartMeasure();

@@ -207,32 +207,32 @@ public class Type_pied : MonoBehaviour
     /// Tests whether any cell of the given row, within the foot's column range, exceeds CurFilter;
     /// the upper column bound is exclusive.
     /// </summary>
-    public bool CheckRow(TFOOT Foot, byte Colonne, byte[,] tab)
+    public bool CheckRow(TFOOT Foot, byte Row, byte[,] tab)
     {
         bool Ret = false;
-        int iLine = 0;
-        int minLine = 0;
-        int MaxcolLine = 0;
+        int iCol = 0;
+        int minCol = 0;
+        int maxCol = 0;
 
         switch (Foot)
         {
             case TFOOT.tfTwice:
-                minLine = 0;
-                MaxcolLine = NbCapX - 1;
+                minCol = 0;
+                maxCol = NbCapX - 1;
                 break;
             case TFOOT.tfLeft:
-                minLine = 0;
-                MaxcolLine = (NbCapX / 2) - 1;
+                minCol = 0;
+                maxCol = (NbCapX / 2) - 1;
                 break;
             case TFOOT.tfRight:
-                minLine = NbCapX / 2;
-                MaxcolLine = NbCapX - 1;
+                minCol = NbCapX / 2;
+                maxCol = NbCapX - 1;
                 break;
         }
 
-        for (iLine = minLine; iLine < MaxcolLine; iLine++)
+        for (iCol = minCol; iCol < maxCol; iCol++)
         {
-            if ((byte)tab[Colonne, iLine] > CurFilter)
+            if (tab[Row, iCol] > CurFilter)
             {
                 Ret = true;
                 break;
@@ -254,7 +254,7 @@ public class Type_pied : MonoBehaviour
         int RowStart;
         float ratio = 0;
         int RowMedioBeginning, RowMedioEnd;
-        int iLine;
+        int iCol;
         int iRow;
 
         int ColumnStart;
@@ -273,11 +273,11 @@ public class Type_pied : MonoBehaviour
         {
             ColumnStart = NbCapX / 2;
         }
-        for (iLine = ColumnStart; iLine < ColumnStart + ((NbCapX / 2) - 1); iLine++)
+        for (iCol = ColumnStart; iCol < ColumnStart + ((NbCapX / 2) - 1); iCol++)
         {
             for (iRow = 0; iRow < NbCapY - 1; iRow++)
             {
-                if (tab[iRow, iLine] > CurFilter)
+                if (tab[iRow, iCol] > CurFilter)
                 {
                     surftot++;
                     if (iRow > RowMedioBeginning && iRow < RowMedioEnd)

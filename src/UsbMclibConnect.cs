@@ -90,15 +90,15 @@ public class UsbMclibConnect : MonoBehaviour
     public void DataToCDP(CartoInfoData cartoData)
     {
 
-        int cols = cartoData.DernTrame_Tableau.GetLength(0);
-        int rows = cartoData.DernTrame_Tableau.GetLength(1);
+        int rows = cartoData.DernTrame_Tableau.GetLength(0);
+        int cols = cartoData.DernTrame_Tableau.GetLength(1);
         int sumX = 0;
         int sumY = 0;
         int sum = 0;
 
-        for (int y = 0; y < cols; y++)
+        for (int y = 0; y < rows; y++)
         {
-            for (int x = 0; x < rows; x++)
+            for (int x = 0; x < cols; x++)
             {
                 sumX += cartoData.DernTrame_Tableau[y, x] * (x + 1);
                 sumY += cartoData.DernTrame_Tableau[y, x] * (y + 1);
@@ -121,11 +121,11 @@ public class UsbMclibConnect : MonoBehaviour
         byte[,] TabMatLoc = new byte[nblignloc, nbcolloc];
         int indexmat = 0;
 
-        for (int iCol = 0; iCol < nblignloc; iCol++)
+        for (int iLigne = 0; iLigne < nblignloc; iLigne++)
         {
-            for (int iRow = 0; iRow < nbcolloc; iRow++)
+            for (int iCol = 0; iCol < nbcolloc; iCol++)
             {
-                TabMatLoc[iCol, iRow] = dataloc[indexmat];
+                TabMatLoc[iLigne, iCol] = dataloc[indexmat];
                 indexmat++;
             }
         }
@@ -253,8 +253,6 @@ public class UsbMclibConnect : MonoBehaviour
         cartoData.DernTrame_val_min = minval;
         if ((cartoData.sommeD + cartoData.sommeG) > 0)
         {
-            // sommeD and sommeG are integer-typed here, so the division happens before the float
-            // cast.
             cartoData.DernTrame_meanDroit = (float)(cartoData.sommeD / (cartoData.sommeD + cartoData.sommeG));
             cartoData.DernTrame_meanGauche = 1 - cartoData.DernTrame_meanDroit;
         }

@@ -46,7 +46,7 @@ public class manageRes : MonoBehaviour
                 string Pathtocustzip = Path.Combine(extpath, CustZipName);
                 // The zip is deleted only after it unpacks successfully, so a failed archive stays
                 // for another attempt.
-                if (ExportData.QuickReadZip(intpath, Path.Combine(extpath, CustZipName), "ZIP_PASSWORD_PLACEHOLDER"))
+                if (ExportData.QuickReadZip(intpath, Pathtocustzip, "ZIP_PASSWORD_PLACEHOLDER"))
                 {
                     File.Delete(Pathtocustzip);
                 }
@@ -133,7 +133,7 @@ public class manageRes : MonoBehaviour
 
     public static string LoadDistriPWD(List<string> orderlist)
     {
-        string texfilename = null;
+        string valeur = null;
         foreach (String currentline in orderlist)
         {
             String[] curinfo = currentline.Trim().Split('|');
@@ -144,15 +144,15 @@ public class manageRes : MonoBehaviour
 
                 if (curparam.ToLower().Equals("mdp"))
                 {
-                    texfilename = curvalue;
+                    valeur = curvalue;
                 }
             }
         }
-        return texfilename;
+        return valeur;
     }
     public static string LoadDistriID(List<string> orderlist)
     {
-        string texfilename = null;
+        string valeur = null;
         foreach (String currentline in orderlist)
         {
             String[] curinfo = currentline.Trim().Split('|');
@@ -163,11 +163,11 @@ public class manageRes : MonoBehaviour
 
                 if (curparam.ToLower().Equals("distributeurid"))
                 {
-                    texfilename = curvalue;
+                    valeur = curvalue;
                 }
             }
         }
-        return texfilename;
+        return valeur;
     }
     /// <summary>
     /// Reads comma-separated integers from every sceneorder line; a non-numeric value throws a
