@@ -735,14 +735,14 @@ public class BluetoothConnect : MonoBehaviour
     {
         List<int> IndexByteDebTrameList = Enumerable.Range(0, DataInList.Count).Where(i => DataInList[i] == 255).ToList();
 
-        if (Enumerable.Count(IndexByteDebTrameList) > 1 || DataInList[Enumerable.Count(DataInList) - 1] == 255)
+        if (IndexByteDebTrameList.Count > 1 || DataInList[DataInList.Count - 1] == 255)
         {
             // The segment's first byte is the reply code and decides how the segment is handled.
-            byte[] lestrames = new byte[3];
-            if (Enumerable.Count(IndexByteDebTrameList) > 1)
+            byte[] lestrames;
+            if (IndexByteDebTrameList.Count > 1)
             {
-                lestrames = new byte[IndexByteDebTrameList[Enumerable.Count(IndexByteDebTrameList) - 1] - IndexByteDebTrameList[Enumerable.Count(IndexByteDebTrameList) - 2]];
-                Array.Copy(DataInList.ToArray(), IndexByteDebTrameList[Enumerable.Count(IndexByteDebTrameList) - 2] + 1, lestrames, 0, lestrames.Length);
+                lestrames = new byte[IndexByteDebTrameList[IndexByteDebTrameList.Count - 1] - IndexByteDebTrameList[IndexByteDebTrameList.Count - 2]];
+                Array.Copy(DataInList.ToArray(), IndexByteDebTrameList[IndexByteDebTrameList.Count - 2] + 1, lestrames, 0, lestrames.Length);
             }
             else
             {
@@ -753,7 +753,6 @@ public class BluetoothConnect : MonoBehaviour
             switch (lestrames[0])
             {
                 case 8:
-                    double m = (double)lestrames[1] / 255;
                     break;
 
                 case 10:
@@ -851,7 +850,7 @@ public class BluetoothConnect : MonoBehaviour
 
             // Keeps the last 255 and everything after it. The next frame then begins right after a
             // 255, which the dynamic parser also relies on.
-            DataInList.RemoveRange(0, IndexByteDebTrameList[Enumerable.Count(IndexByteDebTrameList) - 1]);
+            DataInList.RemoveRange(0, IndexByteDebTrameList[IndexByteDebTrameList.Count - 1]);
 
         }
 
@@ -867,26 +866,25 @@ public class BluetoothConnect : MonoBehaviour
     {
         CartoInfoData cartoInfoDataloc = new CartoInfoData();
         cartoInfoDataloc.initCartoInfoData();
-        int i = 0;
         int DebutMatrice = 7;
-        int FinTrame = 7 + listeloc[i + 5] * listeloc[i + 6] + 1;
+        int FinTrame = 7 + listeloc[5] * listeloc[6] + 1;
 
         if (listeloc.Length == FinTrame
-            && listeloc[i + 3] + listeloc[i + 5] <= cartoInfoDataloc.DernTrame_Tableau.GetLength(0)
-            && listeloc[i + 4] + listeloc[i + 6] <= cartoInfoDataloc.DernTrame_Tableau.GetLength(1))
+            && listeloc[3] + listeloc[5] <= cartoInfoDataloc.DernTrame_Tableau.GetLength(0)
+            && listeloc[4] + listeloc[6] <= cartoInfoDataloc.DernTrame_Tableau.GetLength(1))
         {
-            int finligne = listeloc[i + 3] + listeloc[i + 5];        //Start ligne +nbligne
-            int fincolonne = listeloc[i + 4] + listeloc[i + 6];
+            int finligne = listeloc[3] + listeloc[5];        //Start ligne +nbligne
+            int fincolonne = listeloc[4] + listeloc[6];
             byte valmax = 0;
             byte valMini = 254;
             cartoInfoDataloc.sommeD = 0;
             cartoInfoDataloc.sommeG = 0;
-            int ix_mix = 0;
-            int iy_miy = 0;
-            int ival_val = 0;
-            for (int ligne = listeloc[i + 3]; ligne < finligne; ligne++)
+            int sommeX = 0;
+            int sommeY = 0;
+            int sommePression = 0;
+            for (int ligne = listeloc[3]; ligne < finligne; ligne++)
             {
-                for (int colonne = listeloc[i + 4]; colonne < fincolonne; colonne++)
+                for (int colonne = listeloc[4]; colonne < fincolonne; colonne++)
                 {
                     // Pixels at or below SeuilMin count as noise and are stored as 0. They add
                     // nothing to centre of pressure or load.
@@ -896,9 +894,9 @@ public class BluetoothConnect : MonoBehaviour
 
                         // Coordinates are 1-based, so a weight on column 0 still pulls on the
                         // centre of pressure.
-                        ix_mix += listeloc[DebutMatrice] * (colonne + 1);
-                        iy_miy += listeloc[DebutMatrice] * (ligne + 1);
-                        ival_val += listeloc[DebutMatrice];
+                        sommeX += listeloc[DebutMatrice] * (colonne + 1);
+                        sommeY += listeloc[DebutMatrice] * (ligne + 1);
+                        sommePression += listeloc[DebutMatrice];
 
                         // Columns left of the middle count as left load. With 40 columns, columns
                         // 0 to 19 are left.
@@ -928,12 +926,12 @@ public class BluetoothConnect : MonoBehaviour
                     DebutMatrice++;
                 }
             }
-            // If every pixel is at or below the threshold, ival_val is 0: there is no centre of
-            // pressure, and both coordinates stay 0.
-            if (ival_val > 0)
+            // If every pixel is at or below the threshold, sommePression is 0: there is no centre
+            // of pressure, and both coordinates stay 0.
+            if (sommePression > 0)
             {
-                cartoInfoDataloc.CopX = (float)ix_mix / (float)ival_val;
-                cartoInfoDataloc.CopY = (float)iy_miy / (float)ival_val;
+                cartoInfoDataloc.CopX = (float)sommeX / sommePression;
+                cartoInfoDataloc.CopY = (float)sommeY / sommePression;
             }
             cartoInfoDataloc.DernTrame_val_max = valmax;
             cartoInfoDataloc.DernTrame_val_min = valMini;

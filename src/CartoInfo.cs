@@ -86,6 +86,6 @@ public class CartoInfoData
     {
         this.SizeX = SettingsGlob.Instance.NbCol;
         this.SizeY = SettingsGlob.Instance.NbLigne;
-        this.DernTrame_Tableau = new byte[(int)this.SizeY, (int)this.SizeX];
+        this.DernTrame_Tableau = new byte[this.SizeY, this.SizeX];
     }
 }

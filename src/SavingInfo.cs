@@ -18,7 +18,7 @@ public class SavingInfo : MonoBehaviour
     {
         SaveData.Instance.nom = lenom.text;
         SaveData.Instance.prenom = leprenom.text;
-        SaveData.Instance.adresse_mail = lemail.text; ;
+        SaveData.Instance.adresse_mail = lemail.text;
     }
 
 

@@ -169,7 +169,7 @@ public class TCPconnect : MonoBehaviour
         if (rep)
         {
             // NbLigne and NbCol come from the 0x0a answer handled in TraiteTrameCommande.
-            CartoInfo.Instance.cartoInfoData.DernTrame_Tableau = new byte[(int)SettingsGlob.Instance.NbLigne, (int)SettingsGlob.Instance.NbCol];
+            CartoInfo.Instance.cartoInfoData.DernTrame_Tableau = new byte[SettingsGlob.Instance.NbLigne, SettingsGlob.Instance.NbCol];
             CartoInfo.Instance.cartoInfoData.DernTrame_val_max = 1;
             Debug.Log("info ok, nbligne:" + SettingsGlob.Instance.NbLigne.ToString() + " nbcol:" + SettingsGlob.Instance.NbCol.ToString());
             if (SettingsGlob.Instance.DistributorInPlate == SettingsGlob.Instance.Distributor)
@@ -649,7 +649,6 @@ public class TCPconnect : MonoBehaviour
     private void TraiteTrameCommande(object _buffer)//Ne permet pas de recevoir la liste vectoriel cf procedure dédiée
     {
         byte[] buffer = _buffer as byte[];
-        int cptlocal = 0;
 
         foreach (byte carac in buffer)
         {
@@ -671,13 +670,12 @@ public class TCPconnect : MonoBehaviour
                         case 0x0a:
                             if (commande10Code == 5)
                             {
-                                int offset = 0;
                                 // A reply must hold at least 24 bytes to read offsets 21 and 22.
-                                if (liste.Count <= offset + 22) break;
-                                SettingsGlob.Instance.DistributorInPlate = liste[offset + 1];
-                                SettingsGlob.Instance.PlateType = liste[offset + 3];
-                                SettingsGlob.Instance.NbLigne = liste[offset + 21];
-                                SettingsGlob.Instance.NbCol = liste[offset + 22];
+                                if (liste.Count <= 22) break;
+                                SettingsGlob.Instance.DistributorInPlate = liste[1];
+                                SettingsGlob.Instance.PlateType = liste[3];
+                                SettingsGlob.Instance.NbLigne = liste[21];
+                                SettingsGlob.Instance.NbCol = liste[22];
                             }
 
                             AnswerBool = true;
@@ -691,12 +689,12 @@ public class TCPconnect : MonoBehaviour
                             if (liste.Count < 8) break;
                             // A frame with zero rows and zero columns means no pressure; the grid
                             // is reset only once, while the max is still above 0.
-                            if (liste[cptlocal + 5] == 0x00 && liste[cptlocal + 6] == 0x00)
+                            if (liste[5] == 0x00 && liste[6] == 0x00)
                             {   //Trame vide. Pas de pression. On remet tout à zero
                                 if (CartoInfo.Instance.cartoInfoData.DernTrame_val_max > 0)//il faut forcement un valeur suppérieur a 0 dans la carto pour développer le shoe.
                                 {
                                     CartoInfo.Instance.cartoInfoData.DernTrame_val_max = 0;
-                                    CartoInfo.Instance.cartoInfoData.DernTrame_Tableau = new byte[(int)SettingsGlob.Instance.NbLigne, (int)SettingsGlob.Instance.NbCol];
+                                    CartoInfo.Instance.cartoInfoData.DernTrame_Tableau = new byte[SettingsGlob.Instance.NbLigne, SettingsGlob.Instance.NbCol];
                                 }
                             }
                             else
@@ -757,15 +755,14 @@ public class TCPconnect : MonoBehaviour
     {
         CartoInfoData lareturn = new CartoInfoData();//Initalisation
         lareturn.initCartoInfoData();
-        int cptlocal = 0;
         int indexloc = 7;
-        int finloop = 7 + (listeloc[cptlocal + 5] * listeloc[cptlocal + 6]) + 1;//1ere adresse amin, taille semelle, + le char de fin doit etre un 255, sinon c pas bon
+        int finloop = 7 + (listeloc[5] * listeloc[6]) + 1;//1ere adresse amin, taille semelle, + le char de fin doit etre un 255, sinon c pas bon
         if (listeloc.Length == finloop
-            && listeloc[cptlocal + 3] + listeloc[cptlocal + 5] <= lareturn.DernTrame_Tableau.GetLength(0)
-            && listeloc[cptlocal + 4] + listeloc[cptlocal + 6] <= lareturn.DernTrame_Tableau.GetLength(1))
+            && listeloc[3] + listeloc[5] <= lareturn.DernTrame_Tableau.GetLength(0)
+            && listeloc[4] + listeloc[6] <= lareturn.DernTrame_Tableau.GetLength(1))
         {
-            int contrmaxX = listeloc[cptlocal + 3] + listeloc[cptlocal + 5];//Position ligne commence + nb ligne
-            int contrmaxY = listeloc[cptlocal + 4] + listeloc[cptlocal + 6];//Position col commence + nb col
+            int contrmaxX = listeloc[3] + listeloc[5];//Position ligne commence + nb ligne
+            int contrmaxY = listeloc[4] + listeloc[6];//Position col commence + nb col
             byte fbyte = 0;
             byte mbyte = 254;
             lareturn.sommeD = 0;
@@ -773,9 +770,9 @@ public class TCPconnect : MonoBehaviour
             long cX = 0;
             long cY = 0;
             int tot = 0;
-            for (int i = listeloc[cptlocal + 3]; i < contrmaxX; i++)//Parcourt des matrices X
+            for (int i = listeloc[3]; i < contrmaxX; i++)//Parcourt des matrices X
             {
-                for (int j = listeloc[cptlocal + 4]; j < contrmaxY; j++)//Parcourt des matrices Y
+                for (int j = listeloc[4]; j < contrmaxY; j++)//Parcourt des matrices Y
                 {
                     // Values at or below SeuilMin, and 255, are treated as no pressure.
                     if (listeloc[indexloc] > SeuilMin & !(listeloc[indexloc] == 255))
@@ -809,15 +806,15 @@ public class TCPconnect : MonoBehaviour
             // With no value above the threshold there is no centre of pressure, and it stays 0.
             if (tot > 0)
             {
-                lareturn.CopX = (float)cX / (float)tot;
-                lareturn.CopY = (float)cY / (float)tot;
+                lareturn.CopX = (float)cX / tot;
+                lareturn.CopY = (float)cY / tot;
             }
             lareturn.DernTrame_val_max = fbyte;
             lareturn.DernTrame_val_min = mbyte;
             if (lareturn.sommeD + lareturn.sommeG != 0)
             {
                 lareturn.DernTrame_meanDroit = (float)(lareturn.sommeD / (lareturn.sommeD + lareturn.sommeG));
-                lareturn.DernTrame_meanGauche = (float)(1f - lareturn.DernTrame_meanDroit);
+                lareturn.DernTrame_meanGauche = 1f - lareturn.DernTrame_meanDroit;
             }
             else
             {

@@ -38,7 +38,6 @@ public class TerrainDynamic : MonoBehaviour
     private int refmatrix;
     static private byte nbcaptligne = 40;
 
-    //chernoUim 
     private float starttime = 0.0f;
     // The pressure picture on the terrain, made by Statique3D and destroyed when replaced.
     private Texture2D textureAffichee;
@@ -51,7 +50,7 @@ public class TerrainDynamic : MonoBehaviour
         terr = Terrain.activeTerrain;
         hmWidth = terr.terrainData.heightmapResolution;
         hmHeight = terr.terrainData.heightmapResolution;
-        UnityEngine.Terrain.activeTerrain.heightmapMaximumLOD = 0;
+        Terrain.activeTerrain.heightmapMaximumLOD = 0;
 
         balanceGD = GameObject.Find("balanceFolder");
         balanceCoteG = GameObject.Find("niveauCylindreG");
@@ -121,7 +120,6 @@ public class TerrainDynamic : MonoBehaviour
 
     public void Stop_flux_statique(bool deco = false)
     {
-        CartoInfo laCarto = CartoInfo.Instance;
         try
         {
             if (SettingsGlob.Instance.DemoMode == false)
@@ -173,8 +171,8 @@ public class TerrainDynamic : MonoBehaviour
 
                         // The pressure centre is turned into a 0..1 fraction of the grid width and
                         // height, so 0.5 is the middle of the mat.
-                        float taillecop_X = CartoInfo.Instance.cartoInfoData.CopX / (float)CartoInfo.Instance.cartoInfoData.DernTrame_Tableau.GetLength(1);
-                        float taillecop_Y = CartoInfo.Instance.cartoInfoData.CopY / (float)CartoInfo.Instance.cartoInfoData.DernTrame_Tableau.GetLength(0);
+                        float taillecop_X = CartoInfo.Instance.cartoInfoData.CopX / CartoInfo.Instance.cartoInfoData.DernTrame_Tableau.GetLength(1);
+                        float taillecop_Y = CartoInfo.Instance.cartoInfoData.CopY / CartoInfo.Instance.cartoInfoData.DernTrame_Tableau.GetLength(0);
                         // A zero on either axis means no centre was computed, so the frame is
                         // ignored for the countdown.
                         if (taillecop_X != 0 && taillecop_Y != 0)
@@ -324,8 +322,7 @@ public class TerrainDynamic : MonoBehaviour
         // becomes 80x80 before the second pass.
         byte[,] tablget = resizeBilinearGray2D(MatrixToDraw, 200, 200);
 
-        byte[,] TableauARetourner = null;
-        TableauARetourner = resizeBilinearGray2D(tablget, tailletex, tailletex);
+        byte[,] TableauARetourner = resizeBilinearGray2D(tablget, tailletex, tailletex);
 
         Texture2D acttexture2D = new Texture2D(TableauARetourner.GetLength(0), TableauARetourner.GetLength(1));
         acttexture2D.filterMode = FilterMode.Bilinear;
@@ -346,7 +343,7 @@ public class TerrainDynamic : MonoBehaviour
                     // Rows are flipped so the first sensor row lands at the top of the terrain;
                     // the heightmap must be at least as large as the resized grid.
                     heights2d[TableauARetourner.GetLength(0) - j, i] = vallacouleur;
-                    acttexture2D.SetPixel(i, TableauARetourner.GetLength(0) - j, (Color)DefineColor(vallacouleur));
+                    acttexture2D.SetPixel(i, TableauARetourner.GetLength(0) - j, DefineColor(vallacouleur));
                     
                 }
                 else
@@ -385,193 +382,193 @@ public class TerrainDynamic : MonoBehaviour
 
     private Color32 DegradeCouleur(Color32 CouleurDeb, Color32 CouleurFin, int Pourcentage)
     {
-        byte reu;
+        byte rouge;
         byte vert;
-        byte blu;
+        byte bleu;
         // Pourcentage runs 0..100; a 50 % blend of r 0 to 255 gives 128 after rounding.
-        reu =(byte)(CouleurDeb.r + Math.Round(((float)(CouleurFin.r - CouleurDeb.r)) * Pourcentage / (double)100));
+        rouge =(byte)(CouleurDeb.r + Math.Round(((float)(CouleurFin.r - CouleurDeb.r)) * Pourcentage / (double)100));
         vert = (byte)(CouleurDeb.g + Math.Round(((float)(CouleurFin.g - CouleurDeb.g)) * Pourcentage / (double)100));
-        blu = (byte)(CouleurDeb.b + Math.Round(((float)(CouleurFin.b - CouleurDeb.b)) * Pourcentage / (double)100));
+        bleu = (byte)(CouleurDeb.b + Math.Round(((float)(CouleurFin.b - CouleurDeb.b)) * Pourcentage / (double)100));
 
         
-        return new Color32 { r = reu, g = vert, b =blu , a = 255 };
+        return new Color32 { r = rouge, g = vert, b =bleu , a = 255 };
     }
     private Color32[] GenerePalette()
     {
-        int IndexDBUpalgeLoc;
+        int IndexPaletteLoc;
         int PasActu;
 
         Color32[] localpal = new Color32[256];
 
         // Index 0 stays default, with zero alpha, to stand for an empty cell.
-        IndexDBUpalgeLoc = 1;// le 0 c'est le vide
+        IndexPaletteLoc = 1;// le 0 c'est le vide
         // Each 100-step blend fills 5 entries, at 20, 40, 60, 80 and 100 %, so 20 blends fill
         // indices 1 to 100.
         PasActu = 20;
 
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(0, 0, 85, 255), new Color32(0, 0, 255, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(0, 0, 85, 255), new Color32(0, 0, 255, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
 
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(0, 0, 255, 255), new Color32(0, 96, 255, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(0, 0, 255, 255), new Color32(0, 96, 255, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
 
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(0, 96, 255, 255), new Color32(0, 144, 204, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(0, 96, 255, 255), new Color32(0, 144, 204, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
 
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(0, 144, 204, 255), new Color32(96, 96, 255, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(0, 144, 204, 255), new Color32(96, 96, 255, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
 
         
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(96, 96, 255, 255), new Color32(170, 170, 255, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(96, 96, 255, 255), new Color32(170, 170, 255, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
 
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(170, 170, 255, 255), new Color32(85, 197, 170, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(170, 170, 255, 255), new Color32(85, 197, 170, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(85, 197, 170, 255), new Color32(0, 192, 16, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(85, 197, 170, 255), new Color32(0, 192, 16, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(0, 192, 16, 255), new Color32(0, 208, 32, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(0, 192, 16, 255), new Color32(0, 208, 32, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(0, 208, 32, 255), new Color32(85, 231, 85, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(0, 208, 32, 255), new Color32(85, 231, 85, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(85, 231, 85, 255), new Color32(0, 255, 0, 255), i );
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(85, 231, 85, 255), new Color32(0, 255, 0, 255), i );
             if (i % PasActu == 0) {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(0, 255, 0, 255), new Color32(170, 255, 170, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(0, 255, 0, 255), new Color32(170, 255, 170, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(170, 255, 170, 255), new Color32(212, 255, 85, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(170, 255, 170, 255), new Color32(212, 255, 85, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(212, 255, 85, 255), new Color32(255, 255, 0, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(212, 255, 85, 255), new Color32(255, 255, 0, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(255, 255, 0, 255), new Color32(255, 255, 0, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(255, 255, 0, 255), new Color32(255, 255, 0, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(255, 255, 0, 255), new Color32(255, 212, 0, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(255, 255, 0, 255), new Color32(255, 212, 0, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(255, 212, 0, 255), new Color32(255, 170, 0, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(255, 212, 0, 255), new Color32(255, 170, 0, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(255, 170, 0, 255), new Color32(255, 144, 0, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(255, 170, 0, 255), new Color32(255, 144, 0, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(255, 144, 0, 255), new Color32(255, 101, 0, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(255, 144, 0, 255), new Color32(255, 101, 0, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(255, 101, 0, 255), new Color32(221, 48, 0, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(255, 101, 0, 255), new Color32(221, 48, 0, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
         for (Int32 i = 1; i <= 100; i++)
         {
-            localpal[IndexDBUpalgeLoc] = DegradeCouleur(new Color32(221, 48, 0, 255), new Color32(255, 0, 0, 255), i);
+            localpal[IndexPaletteLoc] = DegradeCouleur(new Color32(221, 48, 0, 255), new Color32(255, 0, 0, 255), i);
             if (i % PasActu == 0)
             {
-                IndexDBUpalgeLoc++;
+                IndexPaletteLoc++;
             }
         }
 
